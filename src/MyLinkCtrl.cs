@@ -1,0 +1,93 @@
+using System;
+using System.Windows.Forms;
+
+namespace RenriLix
+{
+	/// <summary>
+	/// Forwards navigation key-down messages to MyKeyDown listeners, which may mark a key as
+	/// handled.
+	/// </summary>
+	public class MyLinkCtrl : LinkLabel
+	{
+		public delegate void MyKeydownDelegate(Keys Key, bool Shift, ref bool Handled);
+		private MyKeydownDelegate d;
+
+		public event MyKeydownDelegate MyKeyDown
+		{
+			// Synchronized accessors keep concurrent subscribes and unsubscribes from losing a
+			// delegate.
+			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+			add
+			{
+				d += value;
+			}
+			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
+			remove
+			{
+				d -= value;
+			}
+		}
+
+		public MyLinkCtrl()
+		{
+			//0x0100 is WM_KEYDOWN
+			WndProcHooker.HookWndProc(this, 
+				new WndProcHooker.WndProcCallback(WM_KeyDown_Handler),
+				0x0100u);
+		}
+
+
+		bool mShift = false;
+
+		int WM_KeyDown_Handler(IntPtr hwnd, uint msg, uint wParam, int lPAram, 
+			ref bool handled)
+		{
+			// With no listeners, handled keeps the value passed in.
+			if (d != null)
+			{
+				switch (wParam)
+				{						
+					// These two codes call no listener.
+					case 0x23:
+					case 0x24:	
+						break;
+
+					case 0x25:
+						d(Keys.Left, mShift, ref handled);
+						break;
+
+					case 0x27:
+						d(Keys.Right, mShift, ref handled);
+						break;
+
+					case 0x26:
+						d(Keys.Up, mShift, ref handled);
+						break;
+
+					case 0x28:
+						d(Keys.Down, mShift, ref handled);
+						break;
+
+					case 0x09:
+						d(Keys.Tab, mShift, ref handled);
+						break;
+
+						//https://msdn.microsoft.com/en-us/library/windows/desktop/dd375731(v=vs.85).aspx
+					case 0x21:
+						d(Keys.PageUp, mShift, ref handled);
+						break;
+
+					case 0x22:
+						d(Keys.PageDown, mShift, ref handled);
+						break;
+				}
+			}
+
+			if (handled)
+			{
+				return 0;
+			}
+			else return -1;			
+		}
+	}
+}
