@@ -7,7 +7,6 @@ using System.Data;
 using System.Text;
 using System.Collections.Generic;
 using System.Data.SqlServerCe;
-using OpenNETCF.Win32;
 
 namespace RenriLix
 {

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Xml;
 
 using RenriLix.Data;
-using OpenNETCF.Forms;
 using RenriLix.Properties;
 using OpenNETCF.Drawing.Imaging;
 using OpenNETCF.Runtime.InteropServices.ComTypes;

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using System.Xml;
 using OpenNETCF.Phone;
 using RenriLix.Data;
-using RenriLix.Collections;
 
 namespace RenriLix
 {
@@ -43,7 +42,6 @@ namespace RenriLix
         private const string NAMEANDTYPE_FIELD_ID = "00000000-0000-0000-0000-000000000002";
         private const string FILENAME_FIELD_ID = "00000000-0000-0000-0000-000000000003";
 
-        public delegate bool ViewerNoficiationDelegate(DataViewerControl sender, ViewerAction Action, object Data, ref bool Handled);
         private ViewerNoficiationDelegate mViewerNotification;
         public event ViewerNoficiationDelegate ViewerNotification
         {

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using RenriLix.Data;
 using System.Xml;
-using OpenNETCF.Forms;
 
 namespace RenriLix
 {

@@ -4,8 +4,6 @@ using System.Windows.Forms;
 using Microsoft.WindowsCE.Forms;
 using System.Xml;
 using RenriLix.Data;
-using RenriLix.Integration;
-using RenriLix.Audio;
 
 
 namespace RenriLix

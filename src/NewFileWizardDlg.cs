@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using RenriLix;
 using RenriLix.Data;
-using RenriLix.Text;
 using System.ComponentModel;
 
 namespace RenriLix

@@ -1,0 +1,12 @@
+CREATE TABLE General (Area nvarchar(64) NOT NULL, Name nvarchar(64) NOT NULL, Value ntext NULL);
+CREATE UNIQUE INDEX PK_General ON General (Area, Name);
+CREATE TABLE Categories (DataId uniqueidentifier NOT NULL PRIMARY KEY, Description nvarchar(255) NOT NULL);
+CREATE TABLE CategoryLinks (CatId uniqueidentifier NOT NULL, PageId uniqueidentifier NOT NULL, PRIMARY KEY (CatId, PageId));
+CREATE TABLE Lists (DataId uniqueidentifier NOT NULL PRIMARY KEY, Name nvarchar(255) NOT NULL, Contents ntext NULL);
+CREATE TABLE Pages (DataId uniqueidentifier NOT NULL PRIMARY KEY, Name nvarchar(255) NOT NULL DEFAULT '', Purpose int NOT NULL, PageTypeId uniqueidentifier NULL, Layout ntext NULL, Flags int NOT NULL DEFAULT 0, Created datetime NOT NULL, Updated datetime NOT NULL, Accessed datetime NULL);
+CREATE TABLE Fields (DataId integer PRIMARY KEY AUTOINCREMENT, PageId uniqueidentifier NOT NULL, Name nvarchar(255) NOT NULL, FieldNumber int NOT NULL, Type int NOT NULL, Value ntext NOT NULL DEFAULT '', BinaryData image NULL);
+CREATE INDEX IX_Fields_PageId ON Fields (PageId);
+CREATE TABLE Lobs (FieldId int NOT NULL PRIMARY KEY, Data image NULL);
+CREATE TABLE Links (FromId uniqueidentifier NOT NULL, ToId uniqueidentifier NOT NULL, PRIMARY KEY (FromId, ToId));
+CREATE TABLE RecentPages (PageId uniqueidentifier NOT NULL PRIMARY KEY, Accessed datetime NOT NULL);
+CREATE TABLE SearchResults (SearchId int NOT NULL, Position int NOT NULL, PageId uniqueidentifier NOT NULL, Selected bit NOT NULL DEFAULT 0, PRIMARY KEY (SearchId, Position));
