@@ -149,7 +149,7 @@ namespace RenriLix
                             MessageBox.Show("Editing is not currently allowed", "Editing not allowed");
                         else
                         {
-                            if (this.GetSelectedPagesCount() < 0)
+                            if (this.GetSelectedPagesCount() <= 0)
                             {
                                 MessageBox.Show("No pages have been selected.");
                                 break;

@@ -153,7 +153,7 @@ namespace RenriLix
 				if (Info != null && Info.Field != null)
 				{
 					// save it to the temp directory
-					string DestFilename = string.Format("{0}\\{1}", mDatabase.Workspace.TempDir, Info.Field.Value);
+					string DestFilename = Path.Combine(mDatabase.Workspace.TempDir, Info.Field.Value);
 					// Pattern for a free name: if "a.jpg" is taken, "a [2].jpg" and then "a
 					// [3].jpg" are tried, until none exists.
 					string NameStr = Path.Combine(Path.GetDirectoryName(DestFilename), Path.GetFileNameWithoutExtension(DestFilename)
@@ -333,7 +333,7 @@ namespace RenriLix
 			{
 				// Attempt to show a real picture of it.
 				// save it to the temp directory
-				string TempFilename = string.Format("{0}\\{1}", mDatabase.Workspace.TempDir, f.Value);
+				string TempFilename = Path.Combine(mDatabase.Workspace.TempDir, f.Value);
 				string NameStr = Path.Combine(Path.GetDirectoryName(TempFilename), Path.GetFileNameWithoutExtension(TempFilename)
 					+ " [{0}]"
 					+ Path.GetExtension(TempFilename));
