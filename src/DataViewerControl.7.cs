@@ -81,11 +81,11 @@ namespace RenriLix
 				return true;
 			}
 
-			// Values are checked before anything is written.
+			// Values to be written are checked and put in the standard form first.
 			foreach (WikiPageDisplayControl.PageElement Element in Changed)
 			{
 				DisplayElementTagInfo Info = (DisplayElementTagInfo)Element.Tag;
-				if (Info.Field == null)
+				if (Info.Field == null || !CanWriteField(Info))
 				{
 					continue;
 				}
@@ -94,13 +94,13 @@ namespace RenriLix
 				{
 					case "editdate":
 					case "editdatetime":
-						Valid = ValidateDateField(Element.Name, Info.Page, false, true, false);
+						Valid = ValidateDateField(Element.Name, Info.Page, true, true, false);
 						break;
 					case "edittime":
-						Valid = ValidateTimeField(Element.Name, Info.Page, false, true, false);
+						Valid = ValidateTimeField(Element.Name, Info.Page, true, true, false);
 						break;
 					case "editnumber":
-						Valid = ValidateNumberField(Element.Name, Info.Page, false, true, false);
+						Valid = ValidateNumberField(Element.Name, Info.Page, true, true, false);
 						break;
 				}
 				if (!Valid)
@@ -170,11 +170,9 @@ namespace RenriLix
 								Element.Changed = false;
 								break;
 						}
-						// Defaults marked at load are written too, but never into a page that
-						// cannot be edited here.
 						if (FieldType != PageFieldType.None && Info.Field != null)
 						{
-							if (!mDatabase.IsReadOnly && AllowPageEditing && !Info.Page.IsReadOnly)
+							if (CanWriteField(Info))
 							{
 								Info.Field.SetValue(Value, FieldType);
 								if (!UpdatedPages.Contains(Info.Page))
@@ -219,6 +217,13 @@ namespace RenriLix
 				CallViewerNofication(ViewerAction.UpdatedPages, UpdatedPages.ToArray());
 			}
 			return true;
+		}
+
+		// Defaults marked at load are written too, but never into a page that cannot be edited
+		// here.
+		bool CanWriteField(DisplayElementTagInfo Info)
+		{
+			return !mDatabase.IsReadOnly && AllowPageEditing && !Info.Page.IsReadOnly;
 		}
 
 		/// <summary>
@@ -443,7 +448,7 @@ namespace RenriLix
 		{
 			foreach (PageSearch Search in GetPageSearches())
 			{
-				if (Search == null /* selection API pending */)
+				if (Search.IsPageSelected(p))
 				{
 					return true;
 				}
@@ -454,7 +459,7 @@ namespace RenriLix
 		{
 			foreach (PageSearch Search in GetPageSearches())
 			{
-				throw new NotImplementedException();
+				Search.SetPageSelected(p, Selected);
 			}
 			if (UpdateDisplay)
 			{
@@ -474,7 +479,7 @@ namespace RenriLix
 		{
 			foreach (PageSearch Search in GetPageSearches())
 			{
-				throw new NotImplementedException();
+				Search.SetAllPagesSelected(Selected);
 			}
 		}
 		void SetAllPagesSelection(string SearchName, bool Selected)
@@ -485,7 +490,7 @@ namespace RenriLix
 				PageSearch Search = GetPageSearch(int.Parse(Element.GetAttribute("SearchId")), false);
 				if (Search != null)
 				{
-					throw new NotImplementedException();
+					Search.SetAllPagesSelected(Selected);
 				}
 			}
 		}
@@ -709,11 +714,27 @@ namespace RenriLix
 		}
 
 		/// <summary>
-		/// Opens the page type of the topmost page, where its layout can be edited.
+		/// Opens the page type of the topmost page, where its name and layout can be edited.
 		/// </summary>
 		void PageTypeLink_Click(object sender, EventArgs e)
 		{
-			throw new NotImplementedException();
+			if (mTopmostPage == null)
+			{
+				return;
+			}
+			try
+			{
+				mDatabase.Begin();
+				Page PageType = mTopmostPage.PageType;
+				if (PageType != null)
+				{
+					OpenNewOrNavigate(true, PageType);
+				}
+			}
+			finally
+			{
+				mDatabase.End();
+			}
 		}
 
 		/// <summary>
@@ -746,9 +767,27 @@ namespace RenriLix
 			}
 		}
 
+		/// <summary>
+		/// The Page Type link names the page type of a user page, and is hidden otherwise.
+		/// </summary>
 		void RefreshTemplateButtonText()
 		{
-			throw new NotImplementedException();
+			if (mTopmostPage == null || !mTopmostPage.IsUser)
+			{
+				PageTypeLink.Visible = false;
+				return;
+			}
+			try
+			{
+				mDatabase.Begin();
+				Page PageType = mTopmostPage.PageType;
+				PageTypeLink.Text = PageType == null ? "No Page Type" : PageType.Name;
+			}
+			finally
+			{
+				mDatabase.End();
+			}
+			PageTypeLink.Visible = true;
 		}
 
 		/// <summary>

@@ -106,6 +106,7 @@ namespace RenriLix
 			this.FolderTree.Indent = 20;
 			this.FolderTree.Location = new System.Drawing.Point(0, 27);
 			this.FolderTree.Name = "FolderTree";
+			this.FolderTree.BeforeExpand += new System.Windows.Forms.TreeViewCancelEventHandler(this.FolderTree_BeforeExpand);
 			this.FolderTree.PathSeparator = "\\";
 			this.FolderTree.SelectedImageIndex = 0;
 			this.FolderTree.Size = new System.Drawing.Size(240, 241);
@@ -285,11 +286,11 @@ namespace RenriLix
             // its nearest existing parent selected.
             if (Path.Length > 1)
             {
-                if (Path[0] == '\\')
+                if (Path[0] == '\\' || Path[0] == '/')
                 {
                     Path = Path.Substring(1);
                 }
-                string[] Paths = Path.Substring(0).Split('\\');
+                string[] Paths = Path.Substring(0).Split('\\', '/');
                 for (int i = 0; i < Paths.Length; i++)
                 {
                     // Expanding the Node makes it load all its child nodes
@@ -319,18 +320,46 @@ namespace RenriLix
         }
 
         /// <summary>
-        /// Builds the whole directory subtree recursively when the dialog loads, so load time grows
-        /// with the number of folders under Dir.
+        /// Adds the folder with its sub-folders; theirs are read when their parent expands, so
+        /// only what is shown is read.
         /// </summary>
         private TreeNode AddDirectory(string Dir, TreeNodeCollection ParentCollection)
         {
             TreeNode NewChild = new TreeNode(System.IO.Path.GetFileName(Dir));
             ParentCollection.Add(NewChild);
+            AddSubFolders(Dir, NewChild);
+            return NewChild;
+        }
+
+        /// <summary>
+        /// Each sub-folder keeps its path in Tag until its own sub-folders are read.
+        /// </summary>
+        private void AddSubFolders(string Dir, TreeNode Node)
+        {
             foreach (string child in System.IO.Directory.GetDirectories(Dir))
             {
-                AddDirectory(child, NewChild.Nodes);
+                TreeNode SubFolder = new TreeNode(System.IO.Path.GetFileName(child));
+                SubFolder.Tag = string.Format("{0}\\{1}", Dir.TrimEnd('\\'), SubFolder.Text);
+                Node.Nodes.Add(SubFolder);
             }
-            return NewChild;
+        }
+
+        private void FolderTree_BeforeExpand(object sender, TreeViewCancelEventArgs e)
+        {
+            foreach (TreeNode node in e.Node.Nodes)
+            {
+                if (node.Tag != null)
+                {
+                    try
+                    {
+                        AddSubFolders((string)node.Tag, node);
+                    }
+                    catch (UnauthorizedAccessException)
+                    {
+                    }
+                    node.Tag = null;
+                }
+            }
         }
 
         // Translate the selection from the tree into a path
@@ -351,6 +380,8 @@ namespace RenriLix
                 {
                     SelectedPath = SelectedPath.Substring(1);
                 }
+                // Closing from the title bar accepts the folder, as the ok button does on the device.
+                DialogResult = DialogResult.OK;
             }
 
         }

@@ -89,7 +89,7 @@ namespace RenriLix.Data
 
 		public string BackupDir
 		{
-			get { return (string)mRootKey.GetValue("BackupDir", Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Backup")); }
+			get { return (string)mRootKey.GetValue("BackupDir", Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Backup"); }
 			set { SetValue("BackupDir", value); }
 		}
 

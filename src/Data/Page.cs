@@ -78,9 +78,9 @@ namespace RenriLix.Data
 		}
 
 		/// <summary>
-		/// Null for a page without a page type.
+		/// The page type this page was created from; null for none (page types, the home page).
 		/// </summary>
-		Page PageType
+		public Page PageType
 		{
 			get
 			{
