@@ -59,47 +59,67 @@ namespace RenriLix
 		/// </summary>
 		public bool SaveData()
 		{
-			List<WikiPageDisplayControl.PageElement> Changed = new List<WikiPageDisplayControl.PageElement>();
+			List<WikiPageDisplayControl.PageElement> FieldElements = new List<WikiPageDisplayControl.PageElement>();
+			// Search elements in the order their changes were met, each with its changed elements.
+			List<XmlElement> Searches = new List<XmlElement>();
+			Dictionary<XmlElement, List<WikiPageDisplayControl.PageElement>> SearchElements = new Dictionary<XmlElement, List<WikiPageDisplayControl.PageElement>>();
 			foreach (WikiPageDisplayControl.PageElement Element in Display.GetPageElements())
 			{
-				if (Element.Changed && Element.Tag is DisplayElementTagInfo)
-				{
-					switch (Element.ElementType)
-					{
-						case WikiPageDisplayControl.PageElementType.CheckBox:
-						case WikiPageDisplayControl.PageElementType.ComboBox:
-						case WikiPageDisplayControl.PageElementType.OneLineEditBox:
-						case WikiPageDisplayControl.PageElementType.MultiLineEditBox:
-						case WikiPageDisplayControl.PageElementType.FillEditBox:
-							Changed.Add(Element);
-							break;
-					}
-				}
-			}
-			if (Changed.Count == 0)
-			{
-				return true;
-			}
-
-			// Values to be written are checked and put in the standard form first.
-			foreach (WikiPageDisplayControl.PageElement Element in Changed)
-			{
-				DisplayElementTagInfo Info = (DisplayElementTagInfo)Element.Tag;
-				if (Info.Field == null || !CanWriteField(Info))
+				DisplayElementTagInfo Info = Element.Tag as DisplayElementTagInfo;
+				if (!Element.Changed || Info == null)
 				{
 					continue;
 				}
-				bool Valid = true;
-				switch (Info.XmlElement.Name.ToLower())
+				switch (Element.ElementType)
 				{
-					case "editdate":
-					case "editdatetime":
+					case WikiPageDisplayControl.PageElementType.CheckBox:
+					case WikiPageDisplayControl.PageElementType.ComboBox:
+					case WikiPageDisplayControl.PageElementType.OneLineEditBox:
+					case WikiPageDisplayControl.PageElementType.MultiLineEditBox:
+					case WikiPageDisplayControl.PageElementType.FillEditBox:
+						break;
+					default:
+						continue;
+				}
+				if (Info.Field != null && GetFieldType(Info.XmlElement) != PageFieldType.None)
+				{
+					// Defaults marked at load are written too, but never into a page that cannot
+					// be edited here.
+					if (!mDatabase.IsReadOnly && AllowPageEditing && !Info.Page.IsReadOnly)
+					{
+						FieldElements.Add(Element);
+					}
+				}
+				else if (Info.XmlElement.Name.ToLower().StartsWith("search"))
+				{
+					XmlElement Search = GetSearchElement(Info.XmlElement);
+					if (Search != null)
+					{
+						if (!SearchElements.ContainsKey(Search))
+						{
+							Searches.Add(Search);
+							SearchElements[Search] = new List<WikiPageDisplayControl.PageElement>();
+						}
+						SearchElements[Search].Add(Element);
+					}
+				}
+			}
+
+			// Values are checked and put in the standard form before anything is written.
+			foreach (WikiPageDisplayControl.PageElement Element in FieldElements)
+			{
+				DisplayElementTagInfo Info = (DisplayElementTagInfo)Element.Tag;
+				bool Valid = true;
+				switch (GetFieldType(Info.XmlElement))
+				{
+					case PageFieldType.Date:
+					case PageFieldType.DateTime:
 						Valid = ValidateDateField(Element.Name, Info.Page, true, true, false);
 						break;
-					case "edittime":
+					case PageFieldType.Time:
 						Valid = ValidateTimeField(Element.Name, Info.Page, true, true, false);
 						break;
-					case "editnumber":
+					case PageFieldType.Number:
 						Valid = ValidateNumberField(Element.Name, Info.Page, true, true, false);
 						break;
 				}
@@ -110,120 +130,88 @@ namespace RenriLix
 				}
 			}
 
-			List<Page> UpdatedPages = new List<Page>();
-			// Search elements in the order their changes were met, each with its changed elements.
-			List<XmlElement> Searches = new List<XmlElement>();
-			Dictionary<XmlElement, List<WikiPageDisplayControl.PageElement>> SearchChanges = new Dictionary<XmlElement, List<WikiPageDisplayControl.PageElement>>();
-			try
+			if (FieldElements.Count > 0)
 			{
-				mDatabase.Begin(true, true);
+				List<Page> UpdatedPages = new List<Page>();
 				try
 				{
-					foreach (WikiPageDisplayControl.PageElement Element in Changed)
+					mDatabase.Begin(true, true);
+					try
 					{
-						DisplayElementTagInfo Info = (DisplayElementTagInfo)Element.Tag;
-						string Value = Display.GetPageElementValue(Element.Name);
-						PageFieldType FieldType = PageFieldType.None;
-						switch (Info.XmlElement.Name.ToLower())
+						foreach (WikiPageDisplayControl.PageElement Element in FieldElements)
 						{
-							case "edittext":
-							case "edittextlines":
-							case "edittextlinesbig":
-							case "edittextlinesfill":
-							case "editchoice":
-								FieldType = PageFieldType.Text;
-								break;
-							case "editdate":
-								FieldType = PageFieldType.Date;
-								break;
-							case "edittime":
-								FieldType = PageFieldType.Time;
-								break;
-							case "editdatetime":
-								FieldType = PageFieldType.DateTime;
-								break;
-							case "editnumber":
-								FieldType = PageFieldType.Number;
-								break;
-							case "editcheck":
-								FieldType = PageFieldType.Bool;
-								Value = (Value.ToLower() == "true").ToString();
-								break;
-							case "searchbox":
-							case "searchoptionsource":
-							case "searchoptionkind":
-							case "searchoptionpagetype":
-							case "searchoptiononecategory":
-							case "searchoptionvalue":
-							case "searchoptionextrasearchwords":
-							case "searchoptionorder":
-								XmlElement Search = GetSearchElement(Info.XmlElement);
-								if (Search != null)
-								{
-									if (!SearchChanges.ContainsKey(Search))
-									{
-										Searches.Add(Search);
-										SearchChanges[Search] = new List<WikiPageDisplayControl.PageElement>();
-									}
-									SearchChanges[Search].Add(Element);
-								}
-								Element.Changed = false;
-								break;
-						}
-						if (FieldType != PageFieldType.None && Info.Field != null)
-						{
-							if (CanWriteField(Info))
+							DisplayElementTagInfo Info = (DisplayElementTagInfo)Element.Tag;
+							PageFieldType FieldType = GetFieldType(Info.XmlElement);
+							string Value = Display.GetPageElementValue(Element.Name);
+							if (FieldType == PageFieldType.Bool)
 							{
-								Info.Field.SetValue(Value, FieldType);
-								if (!UpdatedPages.Contains(Info.Page))
-								{
-									UpdatedPages.Add(Info.Page);
-								}
+								Value = (Value.ToLower() == "true").ToString();
 							}
+							Info.Field.SetValue(Value, FieldType);
 							Element.Changed = false;
+							if (!UpdatedPages.Contains(Info.Page))
+							{
+								UpdatedPages.Add(Info.Page);
+							}
+						}
+						foreach (Page p in UpdatedPages)
+						{
+							p.MarkUpdated();
 						}
 					}
-					foreach (Page p in UpdatedPages)
+					catch
 					{
-						p.MarkUpdated();
+						mDatabase.AbortTransaction();
+						throw;
 					}
 				}
-				catch
+				catch (Exception ex)
 				{
-					mDatabase.AbortTransaction();
-					throw;
+					MessageBox.Show(ex.Message, "The changes could not be saved");
+					return false;
 				}
-			}
-			catch (Exception ex)
-			{
-				MessageBox.Show(ex.Message, "The changes could not be saved");
-				return false;
-			}
-			finally
-			{
-				mDatabase.End();
+				finally
+				{
+					mDatabase.End();
+				}
+				CallViewerNofication(ViewerAction.UpdatedPages, UpdatedPages.ToArray());
 			}
 
 			foreach (XmlElement Search in Searches)
 			{
-				if (!SaveSearchFilter(Search, SearchChanges[Search]))
+				if (!SaveSearchFilter(Search, SearchElements[Search]))
 				{
 					return false;
 				}
 			}
-
-			if (UpdatedPages.Count > 0)
-			{
-				CallViewerNofication(ViewerAction.UpdatedPages, UpdatedPages.ToArray());
-			}
 			return true;
 		}
 
-		// Defaults marked at load are written too, but never into a page that cannot be edited
-		// here.
-		bool CanWriteField(DisplayElementTagInfo Info)
+		/// <summary>
+		/// The type an Edit element stores its field with; None for other elements.
+		/// </summary>
+		PageFieldType GetFieldType(XmlElement Element)
 		{
-			return !mDatabase.IsReadOnly && AllowPageEditing && !Info.Page.IsReadOnly;
+			switch (Element.Name.ToLower())
+			{
+				case "edittext":
+				case "edittextlines":
+				case "edittextlinesbig":
+				case "edittextlinesfill":
+				case "editchoice":
+					return PageFieldType.Text;
+				case "editdate":
+					return PageFieldType.Date;
+				case "edittime":
+					return PageFieldType.Time;
+				case "editdatetime":
+					return PageFieldType.DateTime;
+				case "editnumber":
+					return PageFieldType.Number;
+				case "editcheck":
+					return PageFieldType.Bool;
+			}
+			return PageFieldType.None;
 		}
 
 		/// <summary>
@@ -303,7 +291,10 @@ namespace RenriLix
 							}
 							break;
 						case "searchoptionextrasearchwords":
-							Descriptor.NonSpecificFieldCriteria = SplitSearchWords(Value);
+							// Read as a filter, so "big dog" in quotes stays one phrase.
+							PageSearch.OneSearchDescriptor[] Words = null;
+							PageSearch.ParseFilter(mDatabase, Value, SetSource.None, ref Words);
+							Descriptor.NonSpecificFieldCriteria = Words == null ? null : Words[0].NonSpecificFieldCriteria;
 							break;
 						case "searchoptionorder":
 							switch (Value)
@@ -369,6 +360,10 @@ namespace RenriLix
 			}
 
 			Search.SetAttribute("Filter", Filter);
+			foreach (WikiPageDisplayControl.PageElement Element in Elements)
+			{
+				Element.Changed = false;
+			}
 
 			// The search box list offers the latest searches first, each once.
 			if (BoxChanged && Filter.Trim() != "")
@@ -387,47 +382,6 @@ namespace RenriLix
 				}
 			}
 			return true;
-		}
-
-		/// <summary>
-		/// Splits extra search words at white space; a phrase in double quotes stays one entry, so
-		/// red "big dog" gives red and big dog. Returns null when there are none.
-		/// </summary>
-		List<string> SplitSearchWords(string Text)
-		{
-			List<string> Words = new List<string>();
-			int Pos = 0;
-			while (Pos < Text.Length)
-			{
-				if (char.IsWhiteSpace(Text[Pos]))
-				{
-					Pos++;
-					continue;
-				}
-				int End;
-				if (Text[Pos] == '"')
-				{
-					End = Text.IndexOf('"', Pos + 1);
-					if (End < 0)
-					{
-						End = Text.Length;
-					}
-					Words.Add(Text.Substring(Pos + 1, End - Pos - 1));
-					Pos = End + 1;
-				}
-				else
-				{
-					End = Pos;
-					while (End < Text.Length && !char.IsWhiteSpace(Text[End]))
-					{
-						End++;
-					}
-					Words.Add(Text.Substring(Pos, End - Pos));
-					Pos = End;
-				}
-			}
-			Words.RemoveAll(delegate(string Word) { return Word == ""; });
-			return Words.Count == 0 ? null : Words;
 		}
 
 		#endregion
@@ -821,13 +775,15 @@ namespace RenriLix
 		}
 
 		/// <summary>
-		/// The display gives up the strip of the page type and category links when a layout shows
-		/// no page of its own.
+		/// The page type and category links show below the display for user pages only; the
+		/// display takes their strip otherwise.
 		/// </summary>
 		void SetupView(List<string> Views)
 		{
-			int Bottom = mTopmostPage != null && mTopmostPage.IsUser ? PageTypeLink.Top : BrowserPanel.ClientSize.Height;
-			Display.Height = Bottom - Display.Top;
+			int LinksHeight = mTopmostPage != null && mTopmostPage.IsUser ? PageTypeLink.Height + 1 : 0;
+			Display.Height = BrowserPanel.ClientSize.Height - LinksHeight - Display.Top;
+			PageTypeLink.Top = Display.Bottom + 1;
+			CategoryLink.Top = PageTypeLink.Top;
 		}
 
 		/// <summary>

@@ -264,6 +264,8 @@ namespace RenriLix
                 case PageElementType.EditFile:
                 case PageElementType.File:
                     defValue = Element.GetAttribute("DefaultValue");
+                    if (defValue == "")
+                        defValue = Element.GetAttribute("Default");
                     // An unchecked-by-default box needs the text "False", not "", so an EditCheck
                     // without DefaultValue gets bool.FalseString.
                     if (defValue == "" && eme == PageElementType.EditCheck)
@@ -1016,7 +1018,7 @@ namespace RenriLix
                 // The sort choice comes from the last descriptor that has OrderKeys, scanning
                 // backwards, and OrderKeys needs at least two entries. The mapping is: [true,true]
                 // gives ASCENDING, [true,false] gives ASCENDINGDESCENDING, [false,true] gives
-                // DESCENDING, [false,false] gives DESCENDINGASCENDING. With no OrderKeys anywhere,
+                // DESCENDINGASCENDING, [false,false] gives DESCENDING. With no OrderKeys anywhere,
                 // SEARCHOPTIONS_SORT_DEFAULT stays selected.
                 case PageElementType.SearchOptionOrder:
                     fieldValue = SEARCHOPTIONS_SORT_DEFAULT;
@@ -1054,9 +1056,9 @@ namespace RenriLix
                             else
                             {
                                 if (bol[1])
-                                    fieldValue = SEARCHOPTIONS_SORT_DESCENDING;
-                                else
                                     fieldValue = SEARCHOPTIONS_SORT_DESCENDINGASCENDING;
+                                else
+                                    fieldValue = SEARCHOPTIONS_SORT_DESCENDING;
                             }
                         }
                     }

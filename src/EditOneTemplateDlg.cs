@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using System.Xml;
 using RenriLix.Data;
 
 namespace RenriLix
@@ -42,27 +41,19 @@ namespace RenriLix
 		}
 
 		/// <summary>
-		/// The stored layout text of a page, as the layout editor takes it. The SourcePage that
-		/// GetLayoutDocument puts on the root is not part of it.
+		/// The layout text of a page, as the layout editor takes it.
 		/// </summary>
 		internal static string GetLayoutText( Page Page )
 		{
-			XmlDocument Doc;
 			try
 			{
 				Page.Database.Begin();
-				Doc = Page.GetLayoutDocument( false );
+				return Page.GetLayoutDocument( false ).OuterXml;
 			}
 			finally
 			{
 				Page.Database.End();
 			}
-			if (Doc == null || Doc.DocumentElement == null)
-			{
-				return "";
-			}
-			Doc.DocumentElement.RemoveAttribute( "SourcePage" );
-			return Doc.OuterXml;
 		}
 
 		private void EditOneTemplateDlg_Load( object sender, System.EventArgs e )

@@ -215,6 +215,7 @@ namespace RenriLix
 					DisplayOnePageDlg Dlg = new DisplayOnePageDlg();
 					Dlg.Database = mDatabase;
 					Dlg.Source = Data;
+					Dlg.AllowEditing = true;
 					Dlg.ShowDialog();
 					Viewer.RefreshViewer();
 					break;

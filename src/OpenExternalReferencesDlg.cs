@@ -73,7 +73,7 @@ namespace RenriLix
 		/// </summary>
 		private string SaveToTempFile( Field Field )
 		{
-			string DestFilename = string.Format( "{0}\\{1}", mPage.Database.Workspace.TempDir, Field.Value );
+			string DestFilename = Path.Combine( mPage.Database.Workspace.TempDir, Field.Value );
 			string NameStr = Path.Combine( Path.GetDirectoryName( DestFilename ), Path.GetFileNameWithoutExtension( DestFilename )
 				+ " [{0}]"
 				+ Path.GetExtension( DestFilename ) );

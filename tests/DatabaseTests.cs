@@ -7,6 +7,9 @@ using Microsoft.Win32;
 using RenriLix.Data;
 using Xunit;
 
+// The forms and the shared Program.Workspace are not for tests running side by side.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace RenriLix.Tests
 {
 	/// <summary>
@@ -18,6 +21,10 @@ namespace RenriLix.Tests
 		public readonly string Folder = Path.Combine(Path.GetTempPath(), "rlx-" + Guid.NewGuid());
 		public readonly RegistryKey Key;
 		public readonly AppWorkspace Workspace = new AppWorkspace(false);
+		/// <summary>
+		/// The program beside the tests (xunit may run a shadow copy elsewhere).
+		/// </summary>
+		public static readonly string AppPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RenriLix.exe");
 
 		public TestWorkspace() : this(null) { }
 
@@ -29,7 +36,7 @@ namespace RenriLix.Tests
 			{
 				Key.SetValue("EvaluationStart", EvaluationStart.Value.Ticks.ToString());
 			}
-			Workspace.Init(Key, typeof(AppWorkspace).Assembly.Location);
+			Workspace.Init(Key, AppPath);
 		}
 
 		public string NewFile( string Name = "Test.gb" )

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using RenriLix.Data;
+using Xunit;
+
+namespace RenriLix.Tests
+{
+	/// <summary>
+	/// The start-up jobs: the main window, the password loop and the start form's menu.
+	/// Forms shown modally are answered from Application.Idle, once per showing.
+	/// </summary>
+	public class ProgramTests
+	{
+		/// <summary>
+		/// Acts on each showing of a T (a dialog may be shown again); remove the returned handler
+		/// from Application.Idle when done.
+		/// </summary>
+		static EventHandler Answer<T>( Action<T> Act ) where T : Form
+		{
+			List<Form> Answered = new List<Form>();
+			EventHandler Handler = delegate
+			{
+				Answered.RemoveAll(f => !f.Visible);
+				foreach (T f in Application.OpenForms.OfType<T>().ToArray())
+				{
+					if (f.Visible && !Answered.Contains(f))
+					{
+						Answered.Add(f);
+						Act(f);
+					}
+				}
+			};
+			Application.Idle += Handler;
+			return Handler;
+		}
+
+		static void Invoke( object Target, string Handler )
+		{
+			Target.GetType().GetMethod(Handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Target, new object[] { null, EventArgs.Empty });
+		}
+
+		[Fact]
+		public void MainWindowOffersTheWizardOnANewFileThenShowsTheHomePage()
+		{
+			using (TestWorkspace t = new TestWorkspace())
+			{
+				PageDatabase db = t.Open();
+				Assert.NotEmpty(t.Workspace.GetOnDiskTemplates());
+				int Wizards = 0;
+				EventHandler Handler = Answer<NewFileWizardDlg>(w => { Wizards++; Invoke(w, "FinishButton_Click"); });
+				using (MainForm main = new MainForm(t.Workspace))
+				{
+					main.Show();
+					Application.DoEvents();
+					Assert.Equal(1, Wizards);
+					Assert.False(db.Config.IsNewFile);
+					DataViewerControl Viewer = main.Controls.OfType<DataViewerControl>().Single();
+					Assert.Same(db.GetHomePage(), Viewer.TopmostPage);
+					Assert.Equal(Viewer.Title, main.Text);
+					main.Close();
+				}
+				Application.Idle -= Handler;
+				// The wizard is not offered again, and closing left the database to its owner.
+				Assert.Same(db, t.Workspace.PageDatabase);
+				db.Close(true);
+				Assert.Equal(OpenDatabaseResult.Success, t.Workspace.OpenDatabase(db.FileName, "", true));
+				Assert.False(t.Workspace.PageDatabase.Config.IsNewFile);
+			}
+		}
+
+		[Fact]
+		public void OpenMainAsksAgainAfterAWrongPassword()
+		{
+			using (TestWorkspace t = new TestWorkspace())
+			{
+				PageDatabase db = t.Open();
+				string FileName = db.FileName;
+				db.Config.Password = "right";
+				db.Config.MarkFileIsNotNew();
+				db.Close(true);
+
+				Program.Workspace.Init(t.Key, TestWorkspace.AppPath);
+				List<string> Answers = new List<string> { "wrong", "right" };
+				int Asked = 0;
+				EventHandler Handler = Answer<GetPasswordDlg>(d => { d.Password = Answers[Asked++]; Invoke(d, "OkBt_Click"); });
+				using (MainForm main = Program.OpenMain(FileName))
+				{
+					Assert.NotNull(main);
+					Assert.Equal(2, Asked);
+					Assert.Equal(FileName, Program.Workspace.PageDatabase.FileName);
+					main.Close();
+				}
+				Application.Idle -= Handler;
+				Program.Workspace.PageDatabase.Close(false);
+			}
+		}
+
+		[Fact]
+		public void StartFormMenusKeepTheirSettingsAndAReaderCannotCreateFiles()
+		{
+			using (TestWorkspace t = new TestWorkspace(DateTime.Now.AddDays(-30)))
+			using (StartupForm f = new StartupForm(t.Workspace, null))
+			{
+				Invoke(f, "ReopenLastFileMenu_Click");
+				Invoke(f, "AutoVerifyMenu_Click");
+				Assert.True(t.Workspace.AutomaticallyOpenLastFile);
+				Assert.True(t.Workspace.VerifyOnOpen);
+				Invoke(f, "AutoVerifyMenu_Click");
+				Assert.False(t.Workspace.VerifyOnOpen);
+
+				Invoke(f, "FileMenu_Popup");
+				MenuItem Create = f.Menu.MenuItems[0].MenuItems[0];
+				Assert.Equal("Create new database", Create.Text);
+				Assert.False(Create.Enabled);
+			}
+		}
+	}
+}
