@@ -176,8 +176,8 @@ namespace RenriLix
       // Size the control area of the page below the input area.
       if (this.Width > 0 && this.Height > 0)
       {
-        int availableHeight = this.Height;
-        int availableWidth = this.Width;
+        int availableHeight = this.ClientSize.Height;
+        int availableWidth = this.ClientSize.Width;
         if (inputPanel.Enabled)
         {
           // it should always do this sizing, so that the enable arrow remains visible when needed
