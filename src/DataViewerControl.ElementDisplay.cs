@@ -312,7 +312,7 @@ namespace RenriLix
                         // attribute is consulted only when both hold.
                         editable = (!ActivePage.IsReadOnly && AllowPageEditing);
                         if (editable)
-                            editable = Element.GetAttribute("ReadOnly").ToLower() != "false";
+                            editable = Element.GetAttribute("ReadOnly").ToLower() != "true";
                         // A field that exists in the layout but not yet on the page shows
                         // DefaultValue and sets hideValue. That makes the control be marked as
                         // changed at the end. The same applies when there is no field and no
@@ -340,7 +340,7 @@ namespace RenriLix
                     // page.
                     editable = (!ActivePage.IsReadOnly && AllowPageEditing);
                     if (editable)
-                        editable = Element.GetAttribute("ReadOnly").ToLower() != "false";
+                        editable = Element.GetAttribute("ReadOnly").ToLower() != "true";
                     break;
             }
 

@@ -188,6 +188,16 @@ namespace RenriLix.Tests
 			}
 		}
 
+		[Fact]
+		public void ReadOnlyAttributeLocksOnlyTheFieldsMarkedTrue()
+		{
+			using (Viewer v = new Viewer())
+			{
+				v.Ctrl.LoadViewer(v.NewPage("Fixed", "<Page><EditText Name=\"Subject\" ReadOnly=\"true\"/><EditText Name=\"Kind\" ReadOnly=\"false\"/><EditText Name=\"Other\"/></Page>"));
+				Assert.Equal(new[] { true, false, false }, v.Controls(WikiPageDisplayControl.PageElementType.OneLineEditBox).Select(c => ((TextBox)c).ReadOnly).ToArray());
+			}
+		}
+
 		[Theory]
 		[InlineData("EditDate", "2025-03-14", "d")]
 		[InlineData("EditDateTime", "2025-03-14 08:05", "dt")]
