@@ -124,11 +124,8 @@ namespace OpenNETCF.Phone
 	/// </summary>
 	public class Phone
 	{
-		public static string LastNumberDialed { get; private set; }
-
 		public static void MakeCall( string Number )
 		{
-			LastNumberDialed = Number;
 			Console.WriteLine( "Phone: dialling {0}", Number );
 		}
 	}

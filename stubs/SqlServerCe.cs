@@ -17,7 +17,6 @@ namespace System.Data.SqlServerCe
 {
 	public enum RepairOption
 	{
-		DeleteCorruptedRows,
 		RecoverCorruptedRows
 	}
 
@@ -34,7 +33,7 @@ namespace System.Data.SqlServerCe
 		public static string DataSource(string connectionString)
 		{
 			DbConnectionStringBuilder b = new DbConnectionStringBuilder();
-			b.ConnectionString = connectionString ?? "";
+			b.ConnectionString = connectionString;
 			object path;
 			return b.TryGetValue("Data Source", out path) ? Convert.ToString(path) : null;
 		}
@@ -75,6 +74,19 @@ namespace System.Data.SqlServerCe
 		{
 			return "\"" + name.Replace("\"", "\"\"") + "\"";
 		}
+
+		// SQL Server Compact reports every engine error as a SqlCeException, which the callers catch.
+		public static T Run<T>(Func<T> action)
+		{
+			try
+			{
+				return action();
+			}
+			catch (SqliteException e)
+			{
+				throw new SqlCeException(e.Message);
+			}
+		}
 	}
 
 	public class SqlCeConnection : IDisposable
@@ -87,16 +99,6 @@ namespace System.Data.SqlServerCe
 			dataSource = SqlCeFile.DataSource(connectionString);
 		}
 
-		public string DataSource
-		{
-			get { return dataSource; }
-		}
-
-		public ConnectionState State
-		{
-			get { return inner == null ? ConnectionState.Closed : inner.State; }
-		}
-
 		internal SqliteConnection Inner
 		{
 			get { return inner; }
@@ -104,12 +106,10 @@ namespace System.Data.SqlServerCe
 
 		public void Open()
 		{
-			if (State != ConnectionState.Closed)
-				throw new InvalidOperationException("The connection is already open.");
 			inner = SqlCeFile.Open(dataSource);
 		}
 
-		public void Close()
+		public void Dispose()
 		{
 			if (inner != null)
 			{
@@ -118,19 +118,9 @@ namespace System.Data.SqlServerCe
 			}
 		}
 
-		public void Dispose()
-		{
-			Close();
-		}
-
 		public SqlCeTransaction BeginTransaction()
 		{
 			return new SqlCeTransaction(inner.BeginTransaction());
-		}
-
-		public SqlCeCommand CreateCommand()
-		{
-			return new SqlCeCommand(null, this);
 		}
 	}
 
@@ -188,25 +178,9 @@ namespace System.Data.SqlServerCe
 	{
 		internal readonly List<SqlCeParameter> Items = new List<SqlCeParameter>();
 
-		public int Count
-		{
-			get { return Items.Count; }
-		}
-
-		public SqlCeParameter Add(SqlCeParameter value)
-		{
-			Items.Add(value);
-			return value;
-		}
-
 		public void AddRange(SqlCeParameter[] values)
 		{
 			Items.AddRange(values);
-		}
-
-		public void Clear()
-		{
-			Items.Clear();
 		}
 	}
 
@@ -217,17 +191,13 @@ namespace System.Data.SqlServerCe
 		readonly SqlCeParameterCollection parameters = new SqlCeParameterCollection();
 		SqliteCommand readerCommand;
 
-		public SqlCeCommand()
-		{
-			CommandType = CommandType.Text;
-		}
-
 		public SqlCeCommand(string text, SqlCeConnection conn) : this(text, conn, null)
 		{
 		}
 
-		public SqlCeCommand(string text, SqlCeConnection conn, SqlCeTransaction tx) : this()
+		public SqlCeCommand(string text, SqlCeConnection conn, SqlCeTransaction tx)
 		{
+			CommandType = CommandType.Text;
 			CommandText = text;
 			Connection = conn;
 			Transaction = tx;
@@ -246,27 +216,31 @@ namespace System.Data.SqlServerCe
 
 		public int ExecuteNonQuery()
 		{
-			using (SqliteCommand cmd = Prepare())
-				return cmd.ExecuteNonQuery();
+			return SqlCeFile.Run(() =>
+			{
+				using (SqliteCommand cmd = Prepare())
+					return cmd.ExecuteNonQuery();
+			});
 		}
 
 		public object ExecuteScalar()
 		{
-			using (SqliteCommand cmd = Prepare())
-				return cmd.ExecuteScalar();
+			return SqlCeFile.Run(() =>
+			{
+				using (SqliteCommand cmd = Prepare())
+					return cmd.ExecuteScalar();
+			});
 		}
 
 		public SqlCeDataReader ExecuteReader()
 		{
-			return ExecuteReader(CommandBehavior.Default);
-		}
-
-		public SqlCeDataReader ExecuteReader(CommandBehavior behavior)
-		{
 			if (readerCommand != null)
 				readerCommand.Dispose();
-			readerCommand = Prepare();
-			return new SqlCeDataReader(readerCommand.ExecuteReader(behavior), this);
+			return SqlCeFile.Run(() =>
+			{
+				readerCommand = Prepare();
+				return new SqlCeDataReader(readerCommand.ExecuteReader(), this);
+			});
 		}
 
 		public void Dispose()
@@ -323,34 +297,9 @@ namespace System.Data.SqlServerCe
 			this.command = command;
 		}
 
-		public int FieldCount
-		{
-			get { return inner.FieldCount; }
-		}
-
-		public object this[int i]
-		{
-			get { return GetValue(i); }
-		}
-
-		public object this[string name]
-		{
-			get { return GetValue(GetOrdinal(name)); }
-		}
-
 		public bool Read()
 		{
-			return inner.Read();
-		}
-
-		public int GetOrdinal(string name)
-		{
-			return inner.GetOrdinal(name);
-		}
-
-		public object GetValue(int i)
-		{
-			return inner.GetValue(i);
+			return SqlCeFile.Run(() => inner.Read());
 		}
 
 		public bool IsDBNull(int i)
@@ -364,8 +313,6 @@ namespace System.Data.SqlServerCe
 			object value = inner.GetValue(i);
 			if (value is Guid)
 				return (Guid)value;
-			if (value is byte[])
-				return new Guid((byte[])value);
 			return new Guid((string)value);
 		}
 
@@ -377,36 +324,6 @@ namespace System.Data.SqlServerCe
 		public int GetInt32(int i)
 		{
 			return inner.GetInt32(i);
-		}
-
-		public long GetInt64(int i)
-		{
-			return inner.GetInt64(i);
-		}
-
-		public bool GetBoolean(int i)
-		{
-			return inner.GetBoolean(i);
-		}
-
-		public DateTime GetDateTime(int i)
-		{
-			return inner.GetDateTime(i);
-		}
-
-		public double GetDouble(int i)
-		{
-			return inner.GetDouble(i);
-		}
-
-		public long GetBytes(int i, long dataIndex, byte[] buffer, int bufferIndex, int length)
-		{
-			return inner.GetBytes(i, dataIndex, buffer, bufferIndex, length);
-		}
-
-		public void Close()
-		{
-			inner.Close();
 		}
 
 		public void Dispose()
@@ -445,18 +362,11 @@ namespace System.Data.SqlServerCe
 			}
 		}
 
-		// Both options do the same: REINDEX, and if that is not enough, copy what can still be read
-		// into a fresh file. A connection string names another file to receive the repaired copy.
+		// Repairs the file in place (the callers pass no connection string): REINDEX, and if that is
+		// not enough, copy what can still be read into a fresh file.
 		public void Repair(string connectionString, RepairOption option)
 		{
 			string path = dataSource;
-			string target = SqlCeFile.DataSource(connectionString);
-			if (!string.IsNullOrEmpty(target) && Path.GetFullPath(target) != Path.GetFullPath(path))
-			{
-				File.Copy(path, target, true);
-				path = target;
-			}
-
 			using (SqliteConnection c = SqlCeFile.Open(path))
 			{
 				try
@@ -484,35 +394,11 @@ namespace System.Data.SqlServerCe
 			}
 		}
 
+		// Compacts the file in place (the callers pass no destination).
 		public void Compact(string destConnectionString)
 		{
-			string dest = SqlCeFile.DataSource(destConnectionString);
-			if (string.IsNullOrEmpty(dest))
-			{
-				using (SqliteConnection c = SqlCeFile.Open(dataSource))
-					SqlCeFile.Execute(c, "VACUUM");
-				return;
-			}
-
-			bool vacuumInto;
 			using (SqliteConnection c = SqlCeFile.Open(dataSource))
-			{
-				vacuumInto = new Version((string)SqlCeFile.Execute(c, "SELECT sqlite_version()")) >= new Version(3, 27);
-				if (vacuumInto)
-				{
-					using (SqliteCommand cmd = new SqliteCommand("VACUUM INTO @dest", c))
-					{
-						cmd.Parameters.Add(new SqliteParameter("@dest", dest));
-						cmd.ExecuteNonQuery();
-					}
-				}
-			}
-			if (!vacuumInto)
-			{
-				File.Copy(dataSource, dest);
-				using (SqliteConnection c = SqlCeFile.Open(dest))
-					SqlCeFile.Execute(c, "VACUUM");
-			}
+				SqlCeFile.Execute(c, "VACUUM");
 		}
 
 		public void Dispose()

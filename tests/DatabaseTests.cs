@@ -229,6 +229,25 @@ namespace RenriLix.Tests
 		}
 
 		[Fact]
+		public void FileThatCannotBeReadIsRepairedOnceWhenOpened()
+		{
+			using (TestWorkspace t = new TestWorkspace())
+			{
+				string FileName = t.NewFile();
+				Damage(t, FileName);
+				using (FileStream f = new FileStream(FileName, FileMode.Open))
+				{
+					byte[] Junk = new byte[f.Length - 4096];
+					new Random(2).NextBytes(Junk);
+					f.Position = 4096;
+					f.Write(Junk, 0, Junk.Length);
+				}
+				Assert.ThrowsAny<Exception>(() => t.Workspace.OpenDatabase(FileName, "", false));
+				Assert.Equal(OpenDatabaseResult.Success, t.Workspace.OpenDatabase(FileName, "", true));
+			}
+		}
+
+		[Fact]
 		public void CompactOrRepairTellsWhetherDamageWasFound()
 		{
 			using (TestWorkspace t = new TestWorkspace())

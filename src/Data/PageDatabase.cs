@@ -157,10 +157,7 @@ namespace RenriLix.Data
 		/// </summary>
 		public void Repair()
 		{
-			using (SqlCeEngine Engine = new SqlCeEngine(ConnectionString(mFileName)))
-			{
-				Engine.Repair(null, RepairOption.RecoverCorruptedRows);
-			}
+			mWorkspace.RepairDatabase(mFileName);
 		}
 
 		/// <summary>
@@ -374,7 +371,7 @@ namespace RenriLix.Data
 			{
 				return null;
 			}
-			return new DataList(this, DataId is Guid ? (Guid)DataId : new Guid(DataId.ToString()));
+			return new DataList(this, (Guid)DataId);
 		}
 
 		#endregion

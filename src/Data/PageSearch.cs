@@ -30,17 +30,10 @@ namespace RenriLix.Data
 			public bool[] OrderKeys;
 		}
 
-		class FieldData
-		{
-			public string Name;
-			public PageFieldType Type;
-			public string Value;
-		}
-
 		class PageData
 		{
 			public string Name;
-			public List<FieldData> Fields = new List<FieldData>();
+			public Field[] Fields;
 		}
 
 		static int mLastSearchId;
@@ -271,27 +264,17 @@ namespace RenriLix.Data
 			{
 				return Result;
 			}
+			Page p = mDatabase.RequestPage(PageId);
 			Result = new PageData();
-			Result.Name = mDatabase.RequestPage(PageId).Name;
-			using (SqlCeDataReader Rdr = mDatabase.DbExecuteReader("SELECT Name, Type, Value FROM Fields WHERE PageId = @PageId ORDER BY FieldNumber",
-				new SqlCeParameter("@PageId", PageId)))
-			{
-				while (Rdr.Read())
-				{
-					FieldData f = new FieldData();
-					f.Name = Rdr.GetString(0);
-					f.Type = (PageFieldType)Rdr.GetInt32(1);
-					f.Value = Rdr.GetString(2);
-					Result.Fields.Add(f);
-				}
-			}
+			Result.Name = p.Name;
+			Result.Fields = p.GetFields();
 			Data[PageId] = Result;
 			return Result;
 		}
 
-		static FieldData FindField( PageData Page, string Key )
+		static Field FindField( PageData Page, string Key )
 		{
-			foreach (FieldData f in Page.Fields)
+			foreach (Field f in Page.Fields)
 			{
 				if (f.Name.ToLower() == Key)
 				{
@@ -311,7 +294,7 @@ namespace RenriLix.Data
 				foreach (string Word in s.NonSpecificFieldCriteria)
 				{
 					bool Found = Contains(Page.Name, Word);
-					foreach (FieldData f in Page.Fields)
+					foreach (Field f in Page.Fields)
 					{
 						Found = Found || Contains(f.Value, Word);
 					}
@@ -330,15 +313,15 @@ namespace RenriLix.Data
 						bool Found = false;
 						if (Pair.Key == "")
 						{
-							foreach (FieldData f in Page.Fields)
+							foreach (Field f in Page.Fields)
 							{
-								Found = Found || MatchValue(f.Value, f.Type, Criterion);
+								Found = Found || MatchValue(f.Value, f.FieldType, Criterion);
 							}
 						}
 						else
 						{
-							FieldData f = FindField(Page, Pair.Key);
-							Found = f == null ? MatchValue("", PageFieldType.None, Criterion) : MatchValue(f.Value, f.Type, Criterion);
+							Field f = FindField(Page, Pair.Key);
+							Found = f == null ? MatchValue("", PageFieldType.None, Criterion) : MatchValue(f.Value, f.FieldType, Criterion);
 						}
 						if (!Found)
 						{
@@ -508,9 +491,9 @@ namespace RenriLix.Data
 
 		static int CompareFields( PageData A, PageData B, string Key )
 		{
-			FieldData FieldA = FindField(A, Key);
-			FieldData FieldB = FindField(B, Key);
-			PageFieldType Type = FieldA != null ? FieldA.Type : FieldB != null ? FieldB.Type : PageFieldType.None;
+			Field FieldA = FindField(A, Key);
+			Field FieldB = FindField(B, Key);
+			PageFieldType Type = FieldA != null ? FieldA.FieldType : FieldB != null ? FieldB.FieldType : PageFieldType.None;
 			return CompareValues(FieldA != null ? FieldA.Value : "", FieldB != null ? FieldB.Value : "", Type);
 		}
 
