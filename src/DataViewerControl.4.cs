@@ -71,7 +71,6 @@ namespace RenriLix
         private void SetPageElementBinary(string Filename, string PageElement)
         {
             DisplayElementTagInfo d = (DisplayElementTagInfo)Display.GetPageElementTag(PageElement);
-            int lDataId = d.Field.DataId;
             try
             {
                 mDatabase.Begin(true, false);
@@ -79,6 +78,8 @@ namespace RenriLix
                 // The field value holds only the file name, while the file content goes into the
                 // associated large object.
                 d.Field.SetValue(Path.GetFileName(Filename), PageFieldType.Binary);
+                // Read after SetValue, which gives a field that was not on the page its DataId.
+                int lDataId = d.Field.DataId;
                 d.Field.GetAssociatedLob().LoadFromFile(Filename);
                 List<string> lNames = new List<string>();
                 bool lIsAnImage = IsImageFilename(Filename);
