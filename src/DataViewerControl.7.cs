@@ -141,13 +141,7 @@ namespace RenriLix
 						foreach (WikiPageDisplayControl.PageElement Element in FieldElements)
 						{
 							DisplayElementTagInfo Info = (DisplayElementTagInfo)Element.Tag;
-							PageFieldType FieldType = GetFieldType(Info.XmlElement);
-							string Value = Display.GetPageElementValue(Element.Name);
-							if (FieldType == PageFieldType.Bool)
-							{
-								Value = (Value.ToLower() == "true").ToString();
-							}
-							Info.Field.SetValue(Value, FieldType);
+							Info.Field.SetValue(Display.GetPageElementValue(Element.Name), GetFieldType(Info.XmlElement));
 							Element.Changed = false;
 							if (!UpdatedPages.Contains(Info.Page))
 							{

@@ -12,7 +12,6 @@ namespace RenriLix
 	/// </summary>
 	public class MainForm : Form
 	{
-		private readonly AppWorkspace Workspace;
 		private PageDatabase mDatabase;
 
 		#region Designer
@@ -164,7 +163,6 @@ namespace RenriLix
 
 		public MainForm( AppWorkspace Workspace )
 		{
-			this.Workspace = Workspace;
 			mDatabase = Workspace.PageDatabase;
 			InitializeComponent();
 		}
@@ -218,9 +216,6 @@ namespace RenriLix
 					Dlg.AllowEditing = true;
 					Dlg.ShowDialog();
 					Viewer.RefreshViewer();
-					break;
-				case DataViewerControl.ViewerAction.UpdatedPages:
-					Viewer.NeedsRefresh = true;
 					break;
 			}
 		}
@@ -323,7 +318,6 @@ namespace RenriLix
 				{
 					mDatabase.Config.Write(mDatabase);
 				}
-				Viewer.SaveData();
 				Viewer.Init(mDatabase, ViewerFont);
 				Viewer.RefreshViewer(true);
 			}
