@@ -704,14 +704,12 @@ namespace RenriLix
 				MessageBox.Show("Editing is not currently allowed", "Editing not allowed");
 				return;
 			}
-			using (CategoriesDlg Dlg = new CategoriesDlg())
+			CategoryChooserControl Chooser = new CategoryChooserControl();
+			Chooser.Init(mTopmostPage);
+			if (MainForm.ShowInDialog("Choose Categories", Chooser))
 			{
-				Dlg.Chooser.Init(mTopmostPage);
-				if (Dlg.ShowDialog() == DialogResult.OK)
-				{
-					Dlg.Chooser.Save();
-					RefreshCategoriesButtonText();
-				}
+				Chooser.Save();
+				RefreshCategoriesButtonText();
 			}
 		}
 
@@ -922,75 +920,6 @@ namespace RenriLix
 				NewPage.SetLayout(Element.InnerXml);
 			}
 			return NewPage;
-		}
-
-		/// <summary>
-		/// Small dialog around a CategoryChooserControl; the caller inits and saves the chooser.
-		/// </summary>
-		class CategoriesDlg : Form
-		{
-			public CategoryChooserControl Chooser;
-			private Button OkBt;
-			private Button CancelBt;
-
-			public CategoriesDlg()
-			{
-				InitializeComponent();
-			}
-
-			#region Windows Form Designer generated code
-			private void InitializeComponent()
-			{
-				this.Chooser = new RenriLix.CategoryChooserControl();
-				this.OkBt = new System.Windows.Forms.Button();
-				this.CancelBt = new System.Windows.Forms.Button();
-				this.SuspendLayout();
-				// 
-				// Chooser
-				// 
-				this.Chooser.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
-							| System.Windows.Forms.AnchorStyles.Left)
-							| System.Windows.Forms.AnchorStyles.Right)));
-				this.Chooser.Location = new System.Drawing.Point(0, 0);
-				this.Chooser.Name = "Chooser";
-				this.Chooser.Size = new System.Drawing.Size(240, 235);
-				this.Chooser.TabIndex = 0;
-				// 
-				// OkBt
-				// 
-				this.OkBt.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-				this.OkBt.DialogResult = System.Windows.Forms.DialogResult.OK;
-				this.OkBt.Location = new System.Drawing.Point(78, 240);
-				this.OkBt.Name = "OkBt";
-				this.OkBt.Size = new System.Drawing.Size(75, 23);
-				this.OkBt.TabIndex = 1;
-				this.OkBt.Text = "OK";
-				// 
-				// CancelBt
-				// 
-				this.CancelBt.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-				this.CancelBt.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-				this.CancelBt.Location = new System.Drawing.Point(159, 240);
-				this.CancelBt.Name = "CancelBt";
-				this.CancelBt.Size = new System.Drawing.Size(75, 23);
-				this.CancelBt.TabIndex = 2;
-				this.CancelBt.Text = "Cancel";
-				// 
-				// CategoriesDlg
-				// 
-				this.AcceptButton = this.OkBt;
-				this.CancelButton = this.CancelBt;
-				this.ClientSize = new System.Drawing.Size(240, 268);
-				this.Controls.Add(this.Chooser);
-				this.Controls.Add(this.OkBt);
-				this.Controls.Add(this.CancelBt);
-				this.MaximizeBox = false;
-				this.MinimizeBox = false;
-				this.Name = "CategoriesDlg";
-				this.Text = "Choose Categories";
-				this.ResumeLayout(false);
-			}
-			#endregion
 		}
 	}
 }

@@ -227,9 +227,10 @@ namespace RenriLix
 		}
 
 		/// <summary>
-		/// Shows Ctrl in a small dialog with OK and Cancel; true on OK.
+		/// Shows Ctrl in a small dialog with OK and Cancel; true on OK. The viewer's category
+		/// chooser uses it too.
 		/// </summary>
-		private bool ShowInDialog(string Title, Control Ctrl)
+		internal static bool ShowInDialog(string Title, Control Ctrl)
 		{
 			Form Dlg = new Form();
 			Button OkBt = new Button();
@@ -250,7 +251,7 @@ namespace RenriLix
 			Dlg.CancelButton = CancelBt;
 			using (Dlg)
 			{
-				return Dlg.ShowDialog(this) == DialogResult.OK;
+				return Dlg.ShowDialog() == DialogResult.OK;
 			}
 		}
 
