@@ -160,6 +160,7 @@ namespace RenriLix
 		{
 			DisplayOnePageDlg Dlg = new DisplayOnePageDlg();
 			Dlg.Database = mDatabase;
+			Dlg.AllowEditing = AllowEditing;
 			Dlg.Source = Source;
 			Dlg.ShowDialog();
 			dataViewerControl1.RefreshViewer();

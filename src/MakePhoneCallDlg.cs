@@ -94,7 +94,8 @@ namespace RenriLix
 			if (mNumbers.Count == 0)
 			{
 				MessageBox.Show( "This page has no phone numbers.", "No phone numbers" );
-				Close();
+				// Close() from Load leaves a modal dialog open under Mono; a result closes it.
+				DialogResult = DialogResult.Cancel;
 			}
 		}
 

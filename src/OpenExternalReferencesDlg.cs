@@ -99,7 +99,8 @@ namespace RenriLix
 			if (mFields.Count == 0)
 			{
 				MessageBox.Show( "This page has no files or links to open.", "Nothing to open" );
-				Close();
+				// Close() from Load leaves a modal dialog open under Mono; a result closes it.
+				DialogResult = DialogResult.Cancel;
 			}
 		}
 

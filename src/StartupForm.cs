@@ -211,7 +211,7 @@ namespace RenriLix
 		/// </summary>
 		private int ProcessStartup_Handler(IntPtr hwnd, uint msg, uint wParam, int lPAram, ref bool handled)
 		{
-			if (this.FileToOpen != null) this.OpenFile(this.FileToOpen);
+			if (this.FileToOpen != null && !this.OpenFile(this.FileToOpen)) DocListCtr.Visible = true;
 			handled = true;	
 			return 0;
 		}

@@ -71,18 +71,25 @@ namespace RenriLix.Tests
 			}
 		}
 
+		/// <summary>
+		/// A file with the password "right", for Program.Workspace to open.
+		/// </summary>
+		static string PasswordFile( TestWorkspace t )
+		{
+			PageDatabase db = t.Open();
+			db.Config.Password = "right";
+			db.Config.MarkFileIsNotNew();
+			db.Close(true);
+			Program.Workspace.Init(t.Key, TestWorkspace.AppPath);
+			return db.FileName;
+		}
+
 		[Fact]
 		public void OpenMainAsksAgainAfterAWrongPassword()
 		{
 			using (TestWorkspace t = new TestWorkspace())
 			{
-				PageDatabase db = t.Open();
-				string FileName = db.FileName;
-				db.Config.Password = "right";
-				db.Config.MarkFileIsNotNew();
-				db.Close(true);
-
-				Program.Workspace.Init(t.Key, TestWorkspace.AppPath);
+				string FileName = PasswordFile(t);
 				List<string> Answers = new List<string> { "wrong", "right" };
 				int Asked = 0;
 				EventHandler Handler = Answer<GetPasswordDlg>(d => { d.Password = Answers[Asked++]; Invoke(d, "OkBt_Click"); });
@@ -95,6 +102,42 @@ namespace RenriLix.Tests
 				}
 				Application.Idle -= Handler;
 				Program.Workspace.PageDatabase.Close(false);
+			}
+		}
+
+		[Fact]
+		public void StartFormShowsTheDocumentListWhenTheLaunchFileIsNotOpened()
+		{
+			using (TestWorkspace t = new TestWorkspace())
+			{
+				string FileName = PasswordFile(t);
+				// The password is asked inside the posted start-up message, where no Idle comes.
+				using (Timer Canceller = new Timer())
+				using (StartupForm f = new StartupForm(Program.Workspace, FileName))
+				{
+					Canceller.Interval = 100;
+					Canceller.Tick += delegate { Application.OpenForms.OfType<GetPasswordDlg>().ToList().ForEach(d => d.Close()); };
+					Canceller.Start();
+					f.Show();
+					for (int i = 0; i < 50; i++) Application.DoEvents();
+					Assert.True(f.Controls.Find("DocListCtr", true)[0].Visible);
+				}
+			}
+		}
+
+		[Fact]
+		public void APageWindowOpensItsLinksWithItsOwnEditingRight()
+		{
+			using (TestWorkspace t = new TestWorkspace())
+			using (DisplayOnePageDlg Dlg = new DisplayOnePageDlg())
+			{
+				Dlg.Database = t.Open();
+				Dlg.AllowEditing = true;
+				bool? NestedEditing = null;
+				EventHandler Handler = Answer<DisplayOnePageDlg>(d => { NestedEditing = d.AllowEditing; d.Close(); });
+				Dlg.GetType().GetMethod("OpenNewView", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Dlg, new object[] { Dlg.Database.GetHomePage() });
+				Application.Idle -= Handler;
+				Assert.True(NestedEditing);
 			}
 		}
 
