@@ -843,7 +843,7 @@ namespace RenriLix
 
                                 Data.Page oNewPage = CreatePageFromElementSpecifiedTemplate(Element, ActivePage);
                                 if (oNewPage != null)
-                                    OpenNewOrNavigate(true, oNewPage);
+                                    OpenNewOrNavigate(nParsedAction == Data.PageFieldAction.CreateOpenPage, oNewPage);
                             }
                             finally
                             {

@@ -23,6 +23,7 @@ namespace RenriLix {
                 if (Dlg.ShowDialog() == DialogResult.OK) {
                     RefreshViewer(true);
                 }
+                Dlg.Dispose();
             }
             else {
                 // Opening a new viewer skips the CheckNavigate query; navigating in place needs
@@ -119,7 +120,7 @@ namespace RenriLix {
         string ConvertStringToAttribute(string Str) {
             // The ampersand is replaced first so the entities added after it are not escaped
             // twice. Only CRLF pairs are converted; a lone '\n' stays as it is.
-            return Str.Replace("&", "&amp;")
+            return Str.Replace("&", "&amp;").Replace("<", "&lt;")
             .Replace("\r\n", "&#10;").Replace("\"", "&quot;");
         }
 

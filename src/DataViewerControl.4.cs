@@ -191,7 +191,7 @@ namespace RenriLix
             }
 
             int lEnd;
-            if (Value.EndsWith("*"))
+            if (Value.EndsWith("*") && Value.Length > lStart)
             {
                 lEnd = Value.Length - lStart - 1;
             }
@@ -489,12 +489,15 @@ namespace RenriLix
         {
             int lIndex = 0;
             // The index only advances when nothing was removed, so adjacent entries for the same
-            // page are all dropped. Entries with a null Page are kept.
+            // page are all dropped. Entries with a null Page are kept. The current index moves
+            // back with each entry removed before it.
             while (lIndex < mHistory.Count)
             {
                 if (mHistory[lIndex].Page != null && mHistory[lIndex].Page.DataId == p.DataId)
                 {
                     mHistory.RemoveAt(lIndex);
+                    if (lIndex < mCurrentHistoryIndex)
+                        mCurrentHistoryIndex--;
                 }
                 else
                 {

@@ -898,6 +898,7 @@ namespace RenriLix
         }
         else
         {
+          LoadDocumentOrFileMenu.Enabled = true;
           EditDocumentMenu.Text = "Open/Edit File";
         }
 

@@ -154,9 +154,9 @@ namespace RenriLix
 
             // ConditionalField picks the page to test by prefix. "$Status" reads Status from the
             // active page. "^Status" or plain "Status" reads it from the topmost page. The element
-            // is dropped when there is no topmost page, even for "$". Both sides are compared
-            // case-insensitively: with ConditionalValue="done", a value of "Done" passes and
-            // "Open" returns without adding anything.
+            // is dropped when there is no topmost page, even for "$", and when "$" has no active
+            // page. Both sides are compared case-insensitively: with ConditionalValue="done", a
+            // value of "Done" passes and "Open" returns without adding anything.
             attrStr = Element.GetAttribute("ConditionalField");
             if (attrStr != "")
             {
@@ -172,7 +172,7 @@ namespace RenriLix
                 {
                     attrStr = attrStr.Substring(1);
                 }
-                if (tmpPage.GetField(attrStr, "", false).Value.ToLower()
+                if (tmpPage == null || tmpPage.GetField(attrStr, "", false).Value.ToLower()
                     != GetFieldFillableString(
                         ActivePage, Element.GetAttribute("ConditionalValue")).ToLower())
                     return;
@@ -914,7 +914,7 @@ namespace RenriLix
                                         }
                                         else
                                         {
-                                            foreach (string s1 in Element.GetAttribute("Choices").Replace("\r\n", "\n").Replace('|', '\n').Split('\n'))
+                                            foreach (string s1 in elayout.GetAttribute("Choices").Replace("\r\n", "\n").Replace('|', '\n').Split('\n'))
                                             {
                                                 choices.Add(@"=" + s1);
                                             }

@@ -163,6 +163,7 @@ namespace RenriLix
 			Dlg.AllowEditing = AllowEditing;
 			Dlg.Source = Source;
 			Dlg.ShowDialog();
+			Dlg.Dispose();
 			dataViewerControl1.RefreshViewer();
 		}
 

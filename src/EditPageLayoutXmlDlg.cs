@@ -157,7 +157,7 @@ namespace RenriLix
             if (TestXmlLayout())
             {
                 MessageBox.Show("The XML has no errors", "No errors",
-                    MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
+                    MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
             }
         }
 
@@ -410,9 +410,8 @@ namespace RenriLix
 
 
             // Empty text, no '<' before the caret, or a '>' found first all mean the caret is
-            // outside a tag, so a new element is inserted at the caret. A '<' at index 0 also
-            // lands here, because of the <= 0 test.
-            if (workingString.Length == 0 || InitialPos <= 0 || workingString[InitialPos] == '>')
+            // outside a tag, so a new element is inserted at the caret.
+            if (workingString.Length == 0 || InitialPos < 0 || workingString[InitialPos] == '>')
             {
                 workingString = "";
                 // Clears any selection so the new element is inserted rather than replacing the
@@ -447,6 +446,7 @@ namespace RenriLix
                 // SelectionStart must be set before SelectionLength, because setting the start can
                 // reset the length.
                 LayoutCtr.SelectionStart = InitialPos;
+                SavePos = InitialPos;
 
                 LayoutCtr.SelectionLength = EndPos - InitialPos;
 

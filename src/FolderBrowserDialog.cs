@@ -227,7 +227,8 @@ namespace RenriLix
                 string NewFolder = string.Format("{0}\\{1}", System.IO.Path.GetDirectoryName(OldFolder), FolderNameCtr.Text);
                 try
                 {
-                    System.IO.Directory.Move(OldFolder, NewFolder);
+                    if (FolderNameCtr.Text != FolderTree.SelectedNode.Text)
+                        System.IO.Directory.Move(OldFolder, NewFolder);
                 }
                 catch (Exception ex)
                 {

@@ -175,6 +175,7 @@ namespace RenriLix
 			{
 				this.FontNameCtr.Items.Add(f.Name);
 			}
+			Fonts.Dispose();
 		}
 
 		public string FontName

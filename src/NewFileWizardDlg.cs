@@ -256,7 +256,6 @@ namespace RenriLix
             if (!mFinished)
                 if (MessageBox.Show("Do you want to add the selected data?", "Add data", MessageBoxButtons.YesNo, MessageBoxIcon.None, MessageBoxDefaultButton.Button1) == DialogResult.No)
                 {
-                    e.Cancel = true;
                     return;
                 }
             

@@ -10,7 +10,7 @@ namespace RenriLix
     static class Program
     {
         /// The main entry point for the application.
-        [MTAThread]
+        [STAThread]
         static void Main(string[] Args)
         {
             // Splash Screen
@@ -161,8 +161,10 @@ namespace RenriLix
                                     }
                                 }
                             }
-                            // Declining the repair also reaches this break, so the next pass
-                            // reopens the same file and, if verification fails again, asks again.
+                            else
+                            {
+                                return null;
+                            }
                             break;
                         case OpenDatabaseResult.FailedRepair:
                             System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
@@ -265,6 +267,10 @@ namespace RenriLix
                                         DoStartupActions = false;
                                     }
                                 }
+                            }
+                            else
+                            {
+                                return null;
                             }
                             break;
                         case OpenDatabaseResult.FailedRepair:

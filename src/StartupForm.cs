@@ -325,6 +325,7 @@ namespace RenriLix
 		{
 			AboutBox about = new AboutBox(Workspace);
 			about.ShowDialog();
+			about.Dispose();
 		}
 
 		#endregion

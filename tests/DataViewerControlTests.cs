@@ -103,7 +103,7 @@ namespace RenriLix.Tests
 		/// Runs Job while a timer answers the message box it may show; returns the box's caption,
 		/// or null when none was shown.
 		/// </summary>
-		static string AnsweringMessageBox( Action Job )
+		internal static string AnsweringMessageBox( Action Job )
 		{
 			string Shown = null;
 			using (Timer Closer = new Timer())
@@ -125,6 +125,52 @@ namespace RenriLix.Tests
 				Job();
 			}
 			return Shown;
+		}
+
+		/// <summary>
+		/// Runs Show, which shows one of the viewer's menus, and picks the item named Item from it,
+		/// or none when Item is null; returns which of the viewer's menu items were enabled.
+		/// </summary>
+		static Dictionary<string, bool> FromMenu( DataViewerControl Viewer, Action Show, string Item )
+		{
+			Dictionary<string, bool> Enabled = new Dictionary<string, bool>();
+			Exception Failure = null;
+			FieldInfo[] Fields = typeof(DataViewerControl).GetFields(BindingFlags.Instance | BindingFlags.NonPublic);
+			EventHandler Pick = delegate( object Menu, EventArgs e )
+			{
+				foreach (FieldInfo f in Fields.Where(f => f.FieldType == typeof(MenuItem)))
+				{
+					Enabled[f.Name] = ((MenuItem)f.GetValue(Viewer)).Enabled;
+				}
+				// A shown menu runs a loop of its own: the choice is posted into it.
+				Viewer.BeginInvoke((MethodInvoker)delegate
+				{
+					try
+					{
+						if (Item != null)
+						{
+							((MenuItem)Fields.First(f => f.Name == Item).GetValue(Viewer)).PerformClick();
+						}
+					}
+					catch (Exception Ex)
+					{
+						Failure = Ex;
+					}
+					typeof(ContextMenu).GetMethod("Hide", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Menu, null);
+				});
+			};
+			ContextMenu[] Menus = Fields.Where(f => f.FieldType == typeof(ContextMenu)).Select(f => (ContextMenu)f.GetValue(Viewer)).ToArray();
+			foreach (ContextMenu m in Menus)
+			{
+				m.Popup += Pick;
+			}
+			Show();
+			foreach (ContextMenu m in Menus)
+			{
+				m.Popup -= Pick;
+			}
+			Assert.Null(Failure);
+			return Enabled;
 		}
 
 		[Fact]
@@ -151,6 +197,10 @@ namespace RenriLix.Tests
 				Assert.Equal("Plain", v.Ctrl.Title);
 				Assert.False(v.Named("PageTypeLink").Visible);
 				Assert.False(v.Named("CategoryLink").Visible);
+
+				// A message is shown as the text it is.
+				v.Ctrl.LoadViewerMessage("1 < 2 & \"3\"");
+				Assert.Equal("1 < 2 & \"3\"", v.Ctrl.CurrentLayout.DocumentElement.InnerText);
 			}
 		}
 
@@ -269,6 +319,11 @@ namespace RenriLix.Tests
 				}
 				Assert.Equal(9, v.Ctrl.HistoryCount);
 				Assert.Equal("Page 12", v.Ctrl.GetHistory().Last().Title);
+
+				// Dropping a page's entries keeps the current one current.
+				v.Ctrl.ClearHistoryForPage(Pages[5]);
+				Assert.True(v.Ctrl.NavigateBack());
+				Assert.Equal("Page 11", v.Ctrl.Title);
 			}
 		}
 
@@ -359,6 +414,40 @@ namespace RenriLix.Tests
 				XmlDocument Configure = (XmlDocument)v.Opened.Single();
 				Page List = v.Db.RequestPage(new Guid(Configure.DocumentElement.GetAttribute("SourcePage")));
 				Assert.Equal(new[] { false, true, false, true }, Items.Select(p => List.IsLinkedPage(p)));
+			}
+		}
+
+		[Fact]
+		public void FileMenuLoadsOnlyWhereEditingIsAllowed()
+		{
+			using (Viewer v = new Viewer())
+			{
+				v.Ctrl.LoadViewer(v.NewPage("Files", "<Page><EditFile Name=\"Doc\"/></Page>"));
+				Control Image = v.Controls(WikiPageDisplayControl.PageElementType.Image)[0];
+				Action Tap = delegate { Image.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Image, new object[] { EventArgs.Empty }); };
+				v.Ctrl.AllowPageEditing = false;
+				Assert.False(FromMenu(v.Ctrl, Tap, null)["LoadDocumentOrFileMenu"]);
+				v.Ctrl.AllowPageEditing = true;
+				Assert.True(FromMenu(v.Ctrl, Tap, null)["LoadDocumentOrFileMenu"]);
+			}
+		}
+
+		[Fact]
+		public void SearchFieldOptionsOfferThePageTypesFieldsWithTheirOperators()
+		{
+			using (Viewer v = new Viewer())
+			{
+				Page Type = v.Db.CreateNewPage(PagePurpose.PageType, null);
+				Type.SetName("Chore", false);
+				Type.SetLayout("<Page><EditText Name=\"Subject\"/><EditChoice Name=\"State\" Choices=\"Open|Done\"/></Page>");
+				v.Ctrl.LoadViewer("<Page><SearchOptionFields PageType=\"Chore\"/></Page>");
+				Assert.Equal(new[] { "", "=Open", "=Done" }, ((ComboBox)v.Controls(WikiPageDisplayControl.PageElementType.ComboBox)[0]).Items.Cast<string>());
+
+				// A chosen operator replaces the one typed, even with no text after it.
+				Control Subject = v.Controls(WikiPageDisplayControl.PageElementType.OneLineEditBox)[0];
+				Subject.Text = "=*";
+				FromMenu(v.Ctrl, delegate { ClickOn(v.Link("> subject")); }, "EqualsThisExactTextMenu");
+				Assert.Equal("=", Subject.Text);
 			}
 		}
 	}

@@ -196,7 +196,7 @@ namespace RenriLix.Tests
 		/// Overwrites pages in the middle of the file, after filling it with enough rows to span
 		/// many pages.
 		/// </summary>
-		static void Damage( TestWorkspace t, string FileName )
+		internal static void Damage( TestWorkspace t, string FileName )
 		{
 			Assert.Equal(OpenDatabaseResult.Success, t.Workspace.OpenDatabase(FileName, "", false));
 			PageDatabase db = t.Workspace.PageDatabase;

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using RenriLix.Data;
 using Xunit;
@@ -97,6 +99,58 @@ namespace RenriLix.Tests
 				Assert.Null(ClickAnsweringMessageBox(Dlg, "OkBt"));
 				Assert.Equal(DialogResult.OK, Dlg.DialogResult);
 				Assert.Equal("secret", Dlg.Password);
+			}
+		}
+
+		[Fact]
+		public void LayoutEditorEditsTheTagAtTheCaret()
+		{
+			using (TestWorkspace t = new TestWorkspace())
+			using (EditPageLayoutXmlDlg Dlg = new EditPageLayoutXmlDlg(t.Open()))
+			{
+				Dlg.TheXml = "<Page><Text Caption=\"a\"/></Page>";
+				Dlg.Show();
+				TextBox Layout = (TextBox)Dlg.Controls.Find("LayoutCtr", true)[0];
+				string Given = null;
+				EventHandler Handler = ProgramTests.Answer<EditPageXmlElementDlg>(d =>
+				{
+					Given = d.Controls.Find("ElementCtr", true)[0].Text;
+					if (Given != "") ProgramTests.Invoke(d, "OkBt_Click"); else d.Close();
+				});
+				Layout.Select(3, 0);
+				ProgramTests.Invoke(Dlg, "AddField_Click");
+				Application.Idle -= Handler;
+				Assert.Equal("Page", Given);
+				Assert.Equal(Dlg.TheXml, Layout.Text);
+			}
+		}
+
+		[Fact]
+		public void FolderBrowserMakesAFolderThatKeepsTheNameItIsGiven()
+		{
+			using (TestWorkspace t = new TestWorkspace())
+			{
+				FolderBrowserDialog Dlg = new FolderBrowserDialog();
+				Dlg.SelectedPath = t.Folder;
+				Dlg.Show();
+				ProgramTests.Invoke(Dlg, "NewFolderMenu_Click");
+				// Closing keeps the name given; no error comes, closing or after. An error box is
+				// answered at each pass of its loop, as one shown inside another needs.
+				int Errors = 0;
+				EventHandler Handler = delegate
+				{
+					foreach (Form f in Application.OpenForms.OfType<Form>().Where(f => f.Visible && f.GetType().FullName.Contains("MessageBox")).ToArray())
+					{
+						Errors++;
+						f.Controls.OfType<Button>().First().PerformClick();
+					}
+				};
+				Application.Idle += Handler;
+				Dlg.Close();
+				Dlg.Dispose();
+				Application.Idle -= Handler;
+				Assert.Equal(0, Errors);
+				Assert.True(Directory.Exists(Path.Combine(t.Folder, "New Folder")));
 			}
 		}
 	}

@@ -18,7 +18,7 @@ namespace RenriLix.Tests
 		/// Acts on each showing of a T (a dialog may be shown again); remove the returned handler
 		/// from Application.Idle when done.
 		/// </summary>
-		static EventHandler Answer<T>( Action<T> Act ) where T : Form
+		internal static EventHandler Answer<T>( Action<T> Act ) where T : Form
 		{
 			List<Form> Answered = new List<Form>();
 			EventHandler Handler = delegate
@@ -37,9 +37,24 @@ namespace RenriLix.Tests
 			return Handler;
 		}
 
-		static void Invoke( object Target, string Handler )
+		internal static void Invoke( object Target, string Handler )
 		{
 			Target.GetType().GetMethod(Handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Target, new object[] { null, EventArgs.Empty });
+		}
+
+		/// <summary>
+		/// Answers each message box shown with the button that reads Text; Asked counts them.
+		/// </summary>
+		static EventHandler AnswerMessageBoxes( string Text, Action Asked )
+		{
+			return Answer<Form>(f =>
+			{
+				if (f.GetType().FullName.Contains("MessageBox"))
+				{
+					Asked();
+					f.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == Text).PerformClick();
+				}
+			});
 		}
 
 		[Fact]
@@ -68,6 +83,43 @@ namespace RenriLix.Tests
 				db.Close(true);
 				Assert.Equal(OpenDatabaseResult.Success, t.Workspace.OpenDatabase(db.FileName, "", true));
 				Assert.False(t.Workspace.PageDatabase.Config.IsNewFile);
+			}
+		}
+
+		[Fact]
+		public void TheWizardClosedWithoutFinishingAddsNoData()
+		{
+			using (TestWorkspace t = new TestWorkspace())
+			using (NewFileWizardDlg Wizard = new NewFileWizardDlg(t.Open()))
+			{
+				Wizard.Show();
+				int Asked = 0;
+				EventHandler Handler = AnswerMessageBoxes("No", () => Asked++);
+				Wizard.Close();
+				Application.Idle -= Handler;
+				Assert.Equal(1, Asked);
+				Assert.False(Wizard.Visible);
+			}
+		}
+
+		[Fact]
+		public void ADamagedFileWhoseRepairIsDeclinedIsNotOpened()
+		{
+			using (TestWorkspace t = new TestWorkspace())
+			{
+				PageDatabase db = t.Open();
+				db.Config.MarkFileIsNotNew();
+				db.Close(true);
+				DatabaseTests.Damage(t, db.FileName);
+				Program.Workspace.Init(t.Key, TestWorkspace.AppPath);
+				Program.Workspace.VerifyOnOpen = true;
+				int Asked = 0;
+				// Asking again would go round for ever: the second question lets the file through.
+				EventHandler Handler = AnswerMessageBoxes("No", () => Program.Workspace.VerifyOnOpen = ++Asked < 2);
+				Assert.Null(Program.OpenMain(db.FileName));
+				Assert.Null(Program.OpenFile(db.FileName, true, ""));
+				Application.Idle -= Handler;
+				Assert.Equal(2, Asked);
 			}
 		}
 
