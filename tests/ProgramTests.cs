@@ -87,7 +87,7 @@ namespace RenriLix.Tests
 		}
 
 		[Fact]
-		public void TheWizardClosedWithoutFinishingAddsNoData()
+		public void TheWizardMayBeClosedUnfinished()
 		{
 			using (TestWorkspace t = new TestWorkspace())
 			using (NewFileWizardDlg Wizard = new NewFileWizardDlg(t.Open()))
