@@ -113,7 +113,7 @@ namespace OpenNETCF.Drawing.Imaging
 
 namespace OpenNETCF.Runtime.InteropServices.ComTypes { public interface IStream { } }
 
-// Only the target of the (unused) RichTextBox alias in DataViewerControl.3.cs.
+// Only the target of the (unused) RichTextBox alias in DataViewerControl.NavigationAndText.cs.
 namespace OpenNETCF.Windows.Forms { public class RichTextBox : System.Windows.Forms.TextBox { } }
 
 namespace OpenNETCF.Phone
