@@ -4,8 +4,6 @@ using Microsoft.WindowsCE.Forms;
 using System.Xml;
 using RenriLix.Data;
 using OpenNETCF.Drawing;
-using OpenNETCF.Windows.Forms;
-using RichTextBox = OpenNETCF.Windows.Forms.RichTextBox;
 
 namespace RenriLix {
 	public partial class DataViewerControl : System.Windows.Forms.UserControl, IDisposable {

@@ -113,9 +113,6 @@ namespace OpenNETCF.Drawing.Imaging
 
 namespace OpenNETCF.Runtime.InteropServices.ComTypes { public interface IStream { } }
 
-// Only the target of the (unused) RichTextBox alias in DataViewerControl.NavigationAndText.cs.
-namespace OpenNETCF.Windows.Forms { public class RichTextBox : System.Windows.Forms.TextBox { } }
-
 namespace OpenNETCF.Phone
 {
 	/// <summary>
