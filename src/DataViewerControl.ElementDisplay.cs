@@ -28,17 +28,17 @@ namespace RenriLix
             // source1, elemName, choices) are reused by different cases. Each case must assign
             // them before reading. An earlier branch can leave values behind, as the LinkPage
             // preset in fieldValue shows.
-            PageElementType eme;
+            PageElementType ElementType;
             string elemName;
             int fieldNo;
             string fieldValue;
 
             Field fld;
 
-            int PagesInControl;
+            int ElementCount;
             bool editable;
             bool hideValue;
-            PageFieldAction actin;
+            PageFieldAction action;
             string opt_Caption;
             // Tag is filled before the IF checks. An element that is skipped returns before
             // anything is added to the display.
@@ -113,7 +113,7 @@ namespace RenriLix
 
             // Element names map to PageElementType case-insensitively. Enum.Parse throws
             // ArgumentException for a name with no match, and the same applies to Action below.
-            eme = (PageElementType)Enum.Parse(typeof(PageElementType), Element.Name, true);
+            ElementType = (PageElementType)Enum.Parse(typeof(PageElementType), Element.Name, true);
             elemName = Element.GetAttribute("Name");
             fieldNo = -1;
             // A name that starts with a digit selects a field by number, so "2" means field 2.
@@ -131,15 +131,15 @@ namespace RenriLix
             // adds takes its name from it, as Key, Key + "Browse", Key + "_" + n or Key + "Any".
             // The closing MarkElementChanged and SetPageElementColor calls address Key as well, so
             // the first control added should carry that key.
-            PagesInControl = Display.PageElementCount;
-            string Key = (PagesInControl).ToString();
+            ElementCount = Display.PageElementCount;
+            string Key = (ElementCount).ToString();
 
             choices = new List<string>();
 
             // ************* Handle IF attributes
             editable = false;
             hideValue = false;
-            actin = PageFieldAction.None;
+            action = PageFieldAction.None;
             opt_Caption = null;
 
             // The element is skipped unless its field-filled IfPageType text names an existing
@@ -179,14 +179,14 @@ namespace RenriLix
             }
 
             if (Element.GetAttribute("Action") != "")
-                actin = (PageFieldAction)Enum.Parse(
+                action = (PageFieldAction)Enum.Parse(
                             typeof(PageFieldAction),
                             Element.GetAttribute("Action"), true);
             // LinkPage and SelectPage preset fieldValue to "true" or "false" before any field is
             // read. Without the pages they need, it stays "". ActionCheck keeps this preset,
             // because it only falls back to DefaultValue when the value is still empty.
             // Field-bound elements overwrite it in the next switch.
-            switch (actin)
+            switch (action)
             {
                 case PageFieldAction.LinkPage:
                     if (ActivePage != null && TopmostPage != null)
@@ -215,7 +215,7 @@ namespace RenriLix
 
 
             // *************** Determine content value
-            switch (eme)
+            switch (ElementType)
             {
                 // A SourcePage attribute replaces ActivePage for this element and everything
                 // nested below it. It must be a Guid string, because new Guid throws
@@ -268,7 +268,7 @@ namespace RenriLix
                         defValue = Element.GetAttribute("Default");
                     // An unchecked-by-default box needs the text "False", not "", so an EditCheck
                     // without DefaultValue gets bool.FalseString.
-                    if (defValue == "" && eme == PageElementType.EditCheck)
+                    if (defValue == "" && ElementType == PageElementType.EditCheck)
                         defValue = bool.FalseString;
 
                     if (ActivePage != null)
@@ -346,7 +346,7 @@ namespace RenriLix
 
 
             // *************** Based on Element type, the main work is done
-            switch (eme)
+            switch (ElementType)
             {
                 // The summary is cut once it passes 256 characters. If a field brings it to 300,
                 // it becomes the first 256 characters plus "...", which is 259, and the remaining
