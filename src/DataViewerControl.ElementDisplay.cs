@@ -63,20 +63,20 @@ namespace RenriLix
             PageSearch.OneSearchDescriptor[] searches;
             XmlElement source;
             PageSearch.OneSearchDescriptor lastS;
-            PageSearch.OneSearchDescriptor[] searches2;
+            PageSearch.OneSearchDescriptor[] extraWordSearches;
             XmlElement extraS;
-            PageSearch.OneSearchDescriptor lastS2;
+            PageSearch.OneSearchDescriptor lastExtraWordSearch;
             StringBuilder sb;
             List<string> listOfNames;
-            PageSearch.OneSearchDescriptor[] searches3;
+            PageSearch.OneSearchDescriptor[] pageTypeSearches;
             XmlElement pagetype;
-            PageSearch.OneSearchDescriptor lastS3;
+            PageSearch.OneSearchDescriptor lastPageTypeSearch;
             List<string> listPageTypeNames;
-            PageSearch.OneSearchDescriptor[] searches4;
+            PageSearch.OneSearchDescriptor[] oneCategorySearches;
             XmlElement onecat;
-            PageSearch.OneSearchDescriptor lastS4;
+            PageSearch.OneSearchDescriptor lastOneCategorySearch;
             List<string> listCategoryNames;
-            PageSearch.OneSearchDescriptor[] searches5;
+            PageSearch.OneSearchDescriptor[] categoriesSearches;
             XmlElement allcats;
 
             Category[] cats;
@@ -85,7 +85,7 @@ namespace RenriLix
             XmlElement source1;
             DisplayElementTagInfo Tag2;
 
-            PageSearch.OneSearchDescriptor[] searches6;
+            PageSearch.OneSearchDescriptor[] fieldSearches;
             XmlElement restr;
             Page searchType;
             string pgStr;
@@ -101,12 +101,12 @@ namespace RenriLix
             List<string> choices;
             bool editList;
 
-            PageSearch.OneSearchDescriptor[] searches7;
+            PageSearch.OneSearchDescriptor[] orderSearches;
             XmlElement sortChoose;
-            bool[] bol;
+            bool[] orderKeys;
             int j;
 
-            PageSearch.OneSearchDescriptor tmpD;
+            PageSearch.OneSearchDescriptor lastCategoriesSearch;
 
             PageSearch tmpSearch;
 
@@ -639,28 +639,28 @@ namespace RenriLix
                     break;
                 case PageElementType.SearchOptionExtraSearchWords:
                     fieldValue = "";
-                    searches2 = (PageSearch.OneSearchDescriptor[])GetExtraLoadValue("Search", Element.GetAttribute("SearchName"), null);
-                    if (searches2 == null)
+                    extraWordSearches = (PageSearch.OneSearchDescriptor[])GetExtraLoadValue("Search", Element.GetAttribute("SearchName"), null);
+                    if (extraWordSearches == null)
                     {
                         extraS = GetSearchElement(Element);
                         if (extraS != null)
                         {
                             PageSearch.ParseFilter(mDatabase, GetFieldFillableString(ActivePage,
-                                extraS.GetAttribute("Filter")), SetSource.None, ref searches2);
-                            SetExtraLoadValue("Search", Element.GetAttribute("SearchName"), searches2);
+                                extraS.GetAttribute("Filter")), SetSource.None, ref extraWordSearches);
+                            SetExtraLoadValue("Search", Element.GetAttribute("SearchName"), extraWordSearches);
                         }
                     }
-                    if (searches2 != null)
+                    if (extraWordSearches != null)
                     {
-                        lastS2 = searches2[searches2.Length - 1];
+                        lastExtraWordSearch = extraWordSearches[extraWordSearches.Length - 1];
                         // Extra words are joined with a trailing space each. Words that cannot
                         // stand as a search token are quoted, so red and big dog give: red "big
                         // dog" followed by a space. The capacity assumes about 16 characters per
                         // word.
-                        if (lastS2.NonSpecificFieldCriteria != null)
+                        if (lastExtraWordSearch.NonSpecificFieldCriteria != null)
                         {
-                            sb = new StringBuilder(lastS2.NonSpecificFieldCriteria.Count * 16);
-                            foreach (string ec in lastS2.NonSpecificFieldCriteria)
+                            sb = new StringBuilder(lastExtraWordSearch.NonSpecificFieldCriteria.Count * 16);
+                            foreach (string ec in lastExtraWordSearch.NonSpecificFieldCriteria)
                             {
                                 if (RenriLix.Data.PageSearch.CanBeToken(ec))
                                 {
@@ -701,21 +701,21 @@ namespace RenriLix
                     break;
                 case PageElementType.SearchOptionPagetype:
                     fieldValue = "";
-                    searches3 = (PageSearch.OneSearchDescriptor[])GetExtraLoadValue("Search", Element.GetAttribute("SearchName"), null);
-                    if (searches3 == null)
+                    pageTypeSearches = (PageSearch.OneSearchDescriptor[])GetExtraLoadValue("Search", Element.GetAttribute("SearchName"), null);
+                    if (pageTypeSearches == null)
                     {
                         pagetype = GetSearchElement(Element);
                         if (pagetype != null)
                         {
                             PageSearch.ParseFilter(mDatabase, GetFieldFillableString(ActivePage,
-                                pagetype.GetAttribute("Filter")), SetSource.None, ref searches3);
-                            SetExtraLoadValue("Search", Element.GetAttribute("SearchName"), searches3);
+                                pagetype.GetAttribute("Filter")), SetSource.None, ref pageTypeSearches);
+                            SetExtraLoadValue("Search", Element.GetAttribute("SearchName"), pageTypeSearches);
                         }
                     }
-                    if (searches3 != null)
+                    if (pageTypeSearches != null)
                     {
-                        lastS3 = searches3[searches3.Length - 1];
-                        fieldValue = lastS3.TemplateCriteria;
+                        lastPageTypeSearch = pageTypeSearches[pageTypeSearches.Length - 1];
+                        fieldValue = lastPageTypeSearch.TemplateCriteria;
                     }
                     listPageTypeNames = new List<string>(8);
                     listPageTypeNames.Add("");
@@ -731,25 +731,25 @@ namespace RenriLix
                     break;
                 case PageElementType.SearchOptionOneCategory:
                     fieldValue = "";
-                    searches4 = (PageSearch.OneSearchDescriptor[])GetExtraLoadValue("Search", Element.GetAttribute("SearchName"), null);
-                    if (searches4 == null)
+                    oneCategorySearches = (PageSearch.OneSearchDescriptor[])GetExtraLoadValue("Search", Element.GetAttribute("SearchName"), null);
+                    if (oneCategorySearches == null)
                     {
                         onecat = GetSearchElement(Element);
                         if (onecat != null)
                         {
                             PageSearch.ParseFilter(mDatabase, GetFieldFillableString(ActivePage,
-                                onecat.GetAttribute("Filter")), SetSource.None, ref searches4);
-                            SetExtraLoadValue("Search", Element.GetAttribute("SearchName"), searches4);
+                                onecat.GetAttribute("Filter")), SetSource.None, ref oneCategorySearches);
+                            SetExtraLoadValue("Search", Element.GetAttribute("SearchName"), oneCategorySearches);
                         }
                     }
-                    if (searches4 != null)
+                    if (oneCategorySearches != null)
                     {
-                        lastS4 = searches4[searches4.Length - 1];
+                        lastOneCategorySearch = oneCategorySearches[oneCategorySearches.Length - 1];
                         // Only the first category criterion can be shown in this single-choice
                         // list.
-                        if (lastS4.CategoryCriteria != null &&
-                            lastS4.CategoryCriteria.Count > 0)
-                            fieldValue = lastS4.CategoryCriteria[0];
+                        if (lastOneCategorySearch.CategoryCriteria != null &&
+                            lastOneCategorySearch.CategoryCriteria.Count > 0)
+                            fieldValue = lastOneCategorySearch.CategoryCriteria[0];
                     }
                     listCategoryNames = new List<string>(4);
                     listCategoryNames.Add("");
@@ -765,21 +765,21 @@ namespace RenriLix
                     break;
                 case PageElementType.SearchOptionCategories:
                     fieldValue = "";
-                    searches5 = (PageSearch.OneSearchDescriptor[])GetExtraLoadValue("Search", Element.GetAttribute("SearchName"), null);
-                    if (searches5 == null)
+                    categoriesSearches = (PageSearch.OneSearchDescriptor[])GetExtraLoadValue("Search", Element.GetAttribute("SearchName"), null);
+                    if (categoriesSearches == null)
                     {
                         allcats = GetSearchElement(Element);
                         if (allcats != null)
                         {
                             PageSearch.ParseFilter(mDatabase, GetFieldFillableString(ActivePage,
-                                allcats.GetAttribute("Filter")), SetSource.None, ref searches5);
-                            SetExtraLoadValue("Search", Element.GetAttribute("SearchName"), searches5);
+                                allcats.GetAttribute("Filter")), SetSource.None, ref categoriesSearches);
+                            SetExtraLoadValue("Search", Element.GetAttribute("SearchName"), categoriesSearches);
                         }
                     }
-                    tmpD = null;
-                    if (searches5 != null)
+                    lastCategoriesSearch = null;
+                    if (categoriesSearches != null)
                     {
-                        tmpD = searches5[searches5.Length - 1];
+                        lastCategoriesSearch = categoriesSearches[categoriesSearches.Length - 1];
                     }
 
                     // Each category gets one checkbox, named Key_ plus the category's position in
@@ -801,8 +801,8 @@ namespace RenriLix
                                 source1.SetAttribute("Type", "Category");
                                 Tag2 = new DisplayElementTagInfo(Tag);
                                 Tag2.XmlElement = source1;
-                                if (tmpD != null && tmpD.CategoryCriteria != null
-                                    && tmpD.CategoryCriteria.Contains(cat.Name.ToLower()))
+                                if (lastCategoriesSearch != null && lastCategoriesSearch.CategoryCriteria != null
+                                    && lastCategoriesSearch.CategoryCriteria.Contains(cat.Name.ToLower()))
                                     fieldValue = bool.TrueString;
                                 else
                                     fieldValue = bool.FalseString;
@@ -814,15 +814,15 @@ namespace RenriLix
                     break;
                 case PageElementType.SearchOptionFields:
                     fieldValue = "";
-                    searches6 = (PageSearch.OneSearchDescriptor[])GetExtraLoadValue("Search", Element.GetAttribute("SearchName"), null);
-                    if (searches6 == null)
+                    fieldSearches = (PageSearch.OneSearchDescriptor[])GetExtraLoadValue("Search", Element.GetAttribute("SearchName"), null);
+                    if (fieldSearches == null)
                     {
                         restr = GetSearchElement(Element);
                         if (restr != null)
                         {
                             PageSearch.ParseFilter(mDatabase, GetFieldFillableString(ActivePage,
-                                restr.GetAttribute("Filter")), SetSource.None, ref searches6);
-                            SetExtraLoadValue("Search", Element.GetAttribute("SearchName"), searches6);
+                                restr.GetAttribute("Filter")), SetSource.None, ref fieldSearches);
+                            SetExtraLoadValue("Search", Element.GetAttribute("SearchName"), fieldSearches);
                         }
                     }
                     // The field list comes from a page type. A PageType attribute on the element
@@ -832,9 +832,9 @@ namespace RenriLix
                     searchType = null;
                     pgStr = Element.GetAttribute("PageType");
                     s = null;
-                    if (searches6 != null)
+                    if (fieldSearches != null)
                     {
-                        s = searches6[searches6.Length - 1];
+                        s = fieldSearches[fieldSearches.Length - 1];
                     }
                     if (pgStr == "" && s != null && s.TemplateCriteria != null)
                         pgStr = s.TemplateCriteria;
@@ -988,7 +988,7 @@ namespace RenriLix
                     {
                         elemName = Key + "Any";
                         fieldValue = "";
-                        if (searches6 != null && s.SpecificFieldCriteria != null)
+                        if (fieldSearches != null && s.SpecificFieldCriteria != null)
                         {
                             if (s.SpecificFieldCriteria.ContainsKey(""))
                             {
@@ -1022,40 +1022,40 @@ namespace RenriLix
                 // SEARCHOPTIONS_SORT_DEFAULT stays selected.
                 case PageElementType.SearchOptionOrder:
                     fieldValue = SEARCHOPTIONS_SORT_DEFAULT;
-                    searches7 = (PageSearch.OneSearchDescriptor[])GetExtraLoadValue("Search", Element.GetAttribute("SearchName"), null);
-                    if (searches7 == null)
+                    orderSearches = (PageSearch.OneSearchDescriptor[])GetExtraLoadValue("Search", Element.GetAttribute("SearchName"), null);
+                    if (orderSearches == null)
                     {
                         sortChoose = GetSearchElement(Element);
                         if (sortChoose != null)
                         {
                             PageSearch.ParseFilter(mDatabase, GetFieldFillableString(ActivePage,
-                                sortChoose.GetAttribute("Filter")), SetSource.None, ref searches7);
-                            SetExtraLoadValue("Search", Element.GetAttribute("SearchName"), searches7);
+                                sortChoose.GetAttribute("Filter")), SetSource.None, ref orderSearches);
+                            SetExtraLoadValue("Search", Element.GetAttribute("SearchName"), orderSearches);
                         }
                     }
-                    if (searches7 != null)
+                    if (orderSearches != null)
                     {
-                        bol = null;
-                        for (j = searches7.Length - 1; j >= 0; j--)
+                        orderKeys = null;
+                        for (j = orderSearches.Length - 1; j >= 0; j--)
                         {
-                            if (searches7[j].OrderKeys != null)
+                            if (orderSearches[j].OrderKeys != null)
                             {
-                                bol = searches7[j].OrderKeys;
+                                orderKeys = orderSearches[j].OrderKeys;
                                 break;
                             }
                         }
-                        if (bol != null)
+                        if (orderKeys != null)
                         {
-                            if (bol[0])
+                            if (orderKeys[0])
                             {
-                                if (bol[1])
+                                if (orderKeys[1])
                                     fieldValue = SEARCHOPTIONS_SORT_ASCENDING;
                                 else
                                     fieldValue = SEARCHOPTIONS_SORT_ASCENDINGDESCENDING;
                             }
                             else
                             {
-                                if (bol[1])
+                                if (orderKeys[1])
                                     fieldValue = SEARCHOPTIONS_SORT_DESCENDINGASCENDING;
                                 else
                                     fieldValue = SEARCHOPTIONS_SORT_DESCENDING;
