@@ -43,7 +43,7 @@ namespace RenriLix
             // Tag is filled before the IF checks. An element that is skipped returns before
             // anything is added to the display.
             DisplayElementTagInfo Tag = new DisplayElementTagInfo();
-            bool defaultValue;
+            bool showButtonNormal;
             Page tmpPage;
             string attrStr;
             string defValue;
@@ -54,9 +54,9 @@ namespace RenriLix
             XmlElement elayout;
             string ctrlName;
 
-            bool defaultSelect;
-            bool advHide;
-            bool normHide;
+            bool showButtonAdvanced;
+            bool allowAdvanced;
+            bool allowOptions;
             LinkedList<string> prevSearches;
             string[] sarr;
             XmlNode child;
@@ -419,27 +419,27 @@ namespace RenriLix
                     // in any case. ShowButton="false" shows no Search Now button. "advanced" shows
                     // it only in advanced mode and "normal" only in normal mode. Any other value,
                     // including absent, shows it in both.
-                    advHide = Element.GetAttribute("AllowAdvanced").ToLower() != "false";
-                    normHide = Element.GetAttribute("AllowOptions").ToLower() != "false";
-                    defaultSelect = false;
-                    defaultValue = false;
+                    allowAdvanced = Element.GetAttribute("AllowAdvanced").ToLower() != "false";
+                    allowOptions = Element.GetAttribute("AllowOptions").ToLower() != "false";
+                    showButtonAdvanced = false;
+                    showButtonNormal = false;
                     switch (Element.GetAttribute("ShowButton").ToLower())
                     {
                         case "false":
                             break;
                         case "advanced":
-                            defaultSelect = true;
+                            showButtonAdvanced = true;
                             break;
                         case "normal":
-                            defaultValue = true;
+                            showButtonNormal = true;
                             break;
                         default:
-                            defaultValue = true;
-                            defaultSelect = true;
+                            showButtonNormal = true;
+                            showButtonAdvanced = true;
                             break;
                     }
 
-                    if (advHide && Element.InnerXml == "")
+                    if (allowAdvanced && Element.InnerXml == "")
                     {
                         // This writes the default advanced layout into the element itself. Later
                         // renderings of the same layout element find it non-empty and keep it.
@@ -471,7 +471,7 @@ namespace RenriLix
                     // are shown.
                     if (Element.GetAttribute("ShowAdvanced") != "")
                     {
-                        if (defaultSelect)
+                        if (showButtonAdvanced)
                         {
                             Display.AddButtonElement(
                                 SEARCH_NOW_BUTTON, "Search Now", 0, 0, Tag);
@@ -489,17 +489,17 @@ namespace RenriLix
                     }
                     else
                     {
-                        if (defaultValue)
+                        if (showButtonNormal)
                         {
                             Display.AddButtonElement(
                                 SEARCH_NOW_BUTTON, "Search Now", 0, 0, Tag);
                         }
-                        if (normHide)
+                        if (allowOptions)
                         {
                             Display.AddLinkElement(Key + SEARCH_SEARCHOPTIONSMENU,
                                 "Search\r\nOptions", false, Tag);
                         }
-                        if (advHide)
+                        if (allowAdvanced)
                         {
                             Display.AddLinkElement(SEARCH_TOGGLEADVANCEDOPTIONS, "Advanced\r\nSearch", false, Tag);
                         }
@@ -566,7 +566,7 @@ namespace RenriLix
                         }
                         if (Element.GetAttribute("ShowAdvanced") != "")
                         {
-                            if (defaultSelect)
+                            if (showButtonAdvanced)
                             {
                                 Display.AddButtonElement(
                                     SEARCH_NOW_BUTTON, "Search Now", 0, 0, Tag);
