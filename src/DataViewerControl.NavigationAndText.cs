@@ -58,7 +58,7 @@ namespace RenriLix {
             SetSource Source = DefaultSource;
             Page Activepage = DefaultActivePage;
             int TargetSearchId = 0;
-            string MoveByPage = null;
+            string SortField = null;
             int BlockStartIndex = 0;
             int BlockSize = DefaultBlockSize;
 
@@ -91,7 +91,7 @@ namespace RenriLix {
 
                 // SortField is a string
                 if (Element.GetAttribute("SortField") != "") {
-                    MoveByPage = GetFieldFillableString(null, Element.GetAttribute("SortField"));
+                    SortField = GetFieldFillableString(null, Element.GetAttribute("SortField"));
                     Sort = SetSort.NoteFieldAscending;
                     // Any direction starting with "d" in any case, such as "Desc", sorts
                     // descending; anything else, including no attribute, sorts ascending.
@@ -105,7 +105,7 @@ namespace RenriLix {
                     Activepage = mDatabase.RequestPage(new Guid(Element.GetAttribute("SourcePage")));
                 }
 
-                Search.Init(Source, Activepage, GetFieldFillableString(Activepage, Element.GetAttribute("Filter")), Sort, MoveByPage);
+                Search.Init(Source, Activepage, GetFieldFillableString(Activepage, Element.GetAttribute("Filter")), Sort, SortField);
             }
             // Writing the id back lets the next pass over this markup reuse the same search
             // through GetPageSearch instead of starting a new one.
@@ -160,7 +160,7 @@ namespace RenriLix {
             if (Str == "") {
                 return;
             }
-            bool IsEsCr = false;
+            bool CutTrailingNewline = false;
             for (NumChars = Str.Length - 1; NumChars > 0; NumChars--) {
                 char Ch = Str[NumChars];
                 if (Ch == '\n') {
@@ -170,7 +170,7 @@ namespace RenriLix {
                     else {
                         Str = Str.Substring(0, NumChars);
                     }
-                    IsEsCr = true;
+                    CutTrailingNewline = true;
                     break;
                 }
                 else if (!char.IsWhiteSpace(Ch)) {
@@ -179,7 +179,7 @@ namespace RenriLix {
             }
 
             Display.AddTextElement(Str, TagInfo, true);
-            if (IsEsCr) {
+            if (CutTrailingNewline) {
                 Display.AddBreakElement();
             }
         }
