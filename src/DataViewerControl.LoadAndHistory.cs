@@ -86,14 +86,14 @@ namespace RenriLix
                 DisplayElementTagInfo lTag = null;
                 // Every image element bound to the same field DataId is updated, not just the one
                 // that was edited.
-                foreach (WikiPageDisplayControl.PageElement dm in Display.GetPageElements())
+                foreach (WikiPageDisplayControl.PageElement lElement in Display.GetPageElements())
                 {
-                    if (dm.ElementType == WikiPageDisplayControl.PageElementType.Image)
+                    if (lElement.ElementType == WikiPageDisplayControl.PageElementType.Image)
                     {
-                        lTag = dm.Tag as DisplayElementTagInfo;
+                        lTag = lElement.Tag as DisplayElementTagInfo;
                         if (lTag != null && lTag.Field.DataId == lDataId)
                         {
-                            lNames.Add(dm.Name);
+                            lNames.Add(lElement.Name);
                         }
                     }
                 }
@@ -126,8 +126,8 @@ namespace RenriLix
                                 {
                                     lImage = Properties.Resources.HasData;
                                 }
-                                Image l = Display.SetPageElementImage(s, lImage);
-                                l.Dispose();
+                                Image lOldImage = Display.SetPageElementImage(s, lImage);
+                                lOldImage.Dispose();
                             }
                         }
                     }
@@ -135,8 +135,8 @@ namespace RenriLix
                     {
                         foreach (string s in lNames)
                         {
-                            Image l = Display.SetPageElementImage(s, Properties.Resources.HasData);
-                            l.Dispose();
+                            Image lOldImage = Display.SetPageElementImage(s, Properties.Resources.HasData);
+                            lOldImage.Dispose();
                         }
                     }
                 }
@@ -190,16 +190,16 @@ namespace RenriLix
                 lStart = 1;
             }
 
-            int lEnd;
+            int lLength;
             if (Value.EndsWith("*") && Value.Length > lStart)
             {
-                lEnd = Value.Length - lStart - 1;
+                lLength = Value.Length - lStart - 1;
             }
             else
             {
-                lEnd = Value.Length - lStart;
+                lLength = Value.Length - lStart;
             }
-            return Value.Substring(lStart, lEnd);
+            return Value.Substring(lStart, lLength);
         }
         /// <summary>
         /// Replaces "{^Name}" with a field of the topmost page and "{$Name}" with a field of
@@ -311,18 +311,18 @@ namespace RenriLix
                     }
                 }
                 // Render the result page
-                for (XmlNode ltor = Element.FirstChild; ltor != null; ltor = ltor.NextSibling)
+                for (XmlNode lNode = Element.FirstChild; lNode != null; lNode = lNode.NextSibling)
                 {
-                    switch (ltor.NodeType)
+                    switch (lNode.NodeType)
                     {
                         case XmlNodeType.Element:
-                            AddNode(p, ltor as XmlElement, ActiveViews);
+                            AddNode(p, lNode as XmlElement, ActiveViews);
                             break;
                         case XmlNodeType.Attribute:
                             break;
                         case XmlNodeType.Text:
                         case XmlNodeType.Whitespace:
-                            AddTextElement(ltor.Value, null);
+                            AddTextElement(lNode.Value, null);
                             break;
                     }
                 }
@@ -457,7 +457,7 @@ namespace RenriLix
             // LoadViewerDisplay rejects any layout without preserved whitespace.
             Layout.PreserveWhitespace = true;
 
-            HistoryItem l = null;
+            HistoryItem lItem = null;
             if (Title == null)
             {
                 Title = "<un-named>";
@@ -474,10 +474,10 @@ namespace RenriLix
             }
 
             // Create a new history item
-            l = new HistoryItem(Title, lLayout, p);
+            lItem = new HistoryItem(Title, lLayout, p);
 
             // And add it
-            mHistory.Add(l);
+            mHistory.Add(lItem);
             // The list is trimmed once it reaches MaxHistoryCount, so it holds at most
             // MaxHistoryCount - 1 entries. The oldest entry is removed first.
             if (mHistory.Count >= MaxHistoryCount)
@@ -627,10 +627,10 @@ namespace RenriLix
         public void LoadViewer(HistoryItem History)
         {
             // Create the minimal layout from the history
-            XmlDocument lPage = new XmlDocument();
-            lPage.PreserveWhitespace = true;
-            lPage.LoadXml(History.Layout);
-            LoadViewer(lPage, false);
+            XmlDocument lLayout = new XmlDocument();
+            lLayout.PreserveWhitespace = true;
+            lLayout.LoadXml(History.Layout);
+            LoadViewer(lLayout, false);
             for (int i = 0; i < mHistory.Count; i++)
             {
                 if (object.ReferenceEquals(mHistory[i], History))
@@ -644,12 +644,12 @@ namespace RenriLix
         }
         public void LoadViewer(string XmlLayout)
         {
-            XmlDocument lHelper = new XmlDocument();
+            XmlDocument lLayout = new XmlDocument();
             // Whitespace preservation has to be set before LoadXml, because whitespace nodes are
             // discarded during loading otherwise.
-            lHelper.PreserveWhitespace = true;
-            lHelper.LoadXml(XmlLayout);
-            LoadViewer(lHelper);
+            lLayout.PreserveWhitespace = true;
+            lLayout.LoadXml(XmlLayout);
+            LoadViewer(lLayout);
         }
         public void LoadViewer(XmlDocument Layout)
         {
