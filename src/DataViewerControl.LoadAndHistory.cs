@@ -286,8 +286,7 @@ namespace RenriLix
         }
         private void AddSearchSet(SetSource Source, Page ActivePage, XmlElement Element, List<string> ActiveViews)
         {
-            PageSearch lSearch = CreateSearchFromSet(Element, 100, Source, ActivePage);
-            AddSearchSet(lSearch, Element, ActiveViews);
+            AddSearchSet(CreateSearchFromSet(Element, 100, Source, ActivePage), Element, ActiveViews);
         }
         private void AddSearchSet(PageSearch Search, XmlElement Element, List<string> ActiveViews)
         {
@@ -296,7 +295,6 @@ namespace RenriLix
             {
                 return;
             }
-            int i = 0;
             // The element's children are rendered once per result page. Text and whitespace nodes
             // are copied as text.
             foreach (Page p in Search.GetBlockOfPages())
@@ -326,7 +324,6 @@ namespace RenriLix
                             break;
                     }
                 }
-                i++;
             }
         }
 
@@ -469,8 +466,7 @@ namespace RenriLix
             // one is appended.
             if (mCurrentHistoryIndex < i)
             {
-                int j = (i - mCurrentHistoryIndex);
-                mHistory.RemoveRange(mCurrentHistoryIndex + 1, j);
+                mHistory.RemoveRange(mCurrentHistoryIndex + 1, i - mCurrentHistoryIndex);
             }
 
             // Create a new history item
