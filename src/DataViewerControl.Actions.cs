@@ -383,7 +383,7 @@ namespace RenriLix
 
                             if (this.mCurrentLayout != null)
                             {
-                                string sNewViewToAdd = Element.GetAttribute("View");
+                                string sViewToRemove = Element.GetAttribute("View");
 
                                 string sCurrentLayoutView = this.mCurrentLayout.DocumentElement.GetAttribute("View");
                                 List<string> lsViewsFormCurrentLayout = new List<string>(sCurrentLayoutView.Split(new char[] { ',' }));
@@ -392,7 +392,7 @@ namespace RenriLix
                                 // "List,Map" gives "Map". A name that is not present leaves the
                                 // list unchanged, and removing the only view leaves the attribute
                                 // empty.
-                                lsViewsFormCurrentLayout.Remove(sNewViewToAdd);
+                                lsViewsFormCurrentLayout.Remove(sViewToRemove);
 
 
                                 StringBuilder oNewListOfViews = new StringBuilder(lsViewsFormCurrentLayout.Count * MaxHistoryCount);// Assume up to X per layout name, the most we keep track of
@@ -427,11 +427,11 @@ namespace RenriLix
 
                             if (this.mCurrentLayout != null)
                             {
-                                string sNewViewToAdd = Element.GetAttribute("View");
+                                string sViewToSet = Element.GetAttribute("View");
 
                                 // Replaces the whole list of views with the single name from the
                                 // element.
-                                this.mCurrentLayout.DocumentElement.SetAttribute("View", sNewViewToAdd);
+                                this.mCurrentLayout.DocumentElement.SetAttribute("View", sViewToSet);
 
                                 this.ClearSelectedPages();
 
@@ -860,7 +860,7 @@ namespace RenriLix
                             mDatabase.Begin();
                             // Built-in listing of page types. Inside attribute values, angle
                             // brackets are written as &lt; and &gt; so the XML stays well formed.
-                            string sAttemptedContent = "<Page Description=\"Page Types\">" +
+                            string sPageTypesLayout = "<Page Description=\"Page Types\">" +
                                                        "These are the Page Types in this database.  " +
                                                        "\r\nYou can add new Page Types by clicking on File menu and then Add Data From Templates.  " +
                                                        "\r\nYou can create your own new page types by clicking on the Create New Page Type link." +
@@ -876,7 +876,7 @@ namespace RenriLix
                                                        "<FieldLink Name=\"@Name\" Action=\"SelectPage\" ShowSelection=\"true\" ShowAsText=\"true\" />\r\n" +
                                                        "</PageTypes>\r\n" +
                                                        "</Page>\r\n";
-                            this.LoadViewer(sAttemptedContent);                         
+                            this.LoadViewer(sPageTypesLayout);                         
                         }
                         finally
                         {
