@@ -712,7 +712,7 @@ namespace RenriLix
                     case Data.PageFieldAction.OpenPage:
                         try
                         {
-                            bool bNewOrOpen = nParsedAction == Data.PageFieldAction.OpenPage;
+                            bool bOpenNew = nParsedAction == Data.PageFieldAction.OpenPage;
 
                             Cursor.Current = Cursors.WaitCursor;
 
@@ -722,9 +722,9 @@ namespace RenriLix
                                 // directly. Several matches build a page of links for the user to
                                 // choose from.
                                 if (oPages.PageCount == 0)
-                                    OpenNewOrNavigate(bNewOrOpen, "The link or button did not lead to any notes.");
+                                    OpenNewOrNavigate(bOpenNew, "The link or button did not lead to any notes.");
                                 else if (oPages.PageCount == 1)
-                                    OpenNewOrNavigate(bNewOrOpen, oPages.GetFirstPage());
+                                    OpenNewOrNavigate(bOpenNew, oPages.GetFirstPage());
                                 else
                                 {
                                     StringBuilder sb = new StringBuilder(1000);
@@ -742,7 +742,7 @@ namespace RenriLix
                                     // only whitespace.
                                     doc.LoadXml(sb.ToString());
 
-                                    OpenNewOrNavigate(bNewOrOpen, doc);
+                                    OpenNewOrNavigate(bOpenNew, doc);
                                 }
                             }
                         }
@@ -756,7 +756,7 @@ namespace RenriLix
                     case Data.PageFieldAction.OpenXmlLayout:
                         try
                         {
-                            bool bNewOrOpen = nParsedAction == Data.PageFieldAction.OpenXmlLayout;
+                            bool bOpenNew = nParsedAction == Data.PageFieldAction.OpenXmlLayout;
 
                             Cursor.Current = Cursors.WaitCursor;
                             mDatabase.Begin();
@@ -777,7 +777,7 @@ namespace RenriLix
                                 doc.DocumentElement.SetAttribute("SourcePage", ActivePage.DataId.ToString());
                             }
 
-                            OpenNewOrNavigate(bNewOrOpen, doc);
+                            OpenNewOrNavigate(bOpenNew, doc);
                             doc = null;
                         }
                         finally
@@ -797,7 +797,7 @@ namespace RenriLix
                         {
                             try
                             {
-                                bool bNewOrOpen = nParsedAction == Data.PageFieldAction.CreateOpenLinkedPage;
+                                bool bOpenNew = nParsedAction == Data.PageFieldAction.CreateOpenLinkedPage;
 
                                 Cursor.Current = Cursors.WaitCursor;
                                 mDatabase.Begin();
@@ -805,7 +805,7 @@ namespace RenriLix
                                 // The active page may have been deleted from another view, so it
                                 // is checked before a new page is linked to it.
                                 if (!ActivePage.CheckExists())
-                                    OpenNewOrNavigate(bNewOrOpen, "The active page no longer exists.  It may have been deleted in another view.  Try refreshing the source view.");
+                                    OpenNewOrNavigate(bOpenNew, "The active page no longer exists.  It may have been deleted in another view.  Try refreshing the source view.");
                                 else
                                 {
                                     Data.Page oNewPage = CreatePageFromElementSpecifiedTemplate(Element, ActivePage);
@@ -816,7 +816,7 @@ namespace RenriLix
                                         // opens.
                                         ActivePage.LinkPage(oNewPage);
 
-                                        OpenNewOrNavigate(bNewOrOpen, oNewPage);
+                                        OpenNewOrNavigate(bOpenNew, oNewPage);
                                     }
                                 }
                             }
