@@ -83,7 +83,7 @@ namespace RenriLix.Data
             // past the end of the element.
             Contents = Reader.ReadElementContentAsString().Replace("\n", "\r\n");
 
-            SqlCeParameter[] Attrs = new SqlCeParameter[]
+            SqlCeParameter[] Parms = new SqlCeParameter[]
 			{
 				new SqlCeParameter("@DataId", DataId),
 				new SqlCeParameter("@Name", Name),
@@ -99,13 +99,13 @@ namespace RenriLix.Data
                 if (Database.DbExecuteScalar(@"SELECT DataId FROM Lists WHERE (DataId = @DataId)", new SqlCeParameter("@DataId", DataId)) != null)
                 {
                     Database.DbExecute(@"UPDATE Lists SET Name = @Name, Contents = @Contents WHERE (DataId = @DataId)", true,
-                        Attrs);
+                        Parms);
                 }
                 else
                 {
 
                     Database.DbExecute(@"INSERT INTO Lists (DataId, Name, Contents) VALUES (@DataId, @Name, @Contents)", true,
-                        Attrs);
+                        Parms);
                 }
             }
         }
