@@ -186,11 +186,11 @@ namespace RenriLix
 			c.ContextMenuActivating += delegate( Control Sender ) { Sender.Focus(); };
 		}
 
-		public void AddOneLineEditBoxElement( string Name, string Value, string Caption, int Width, int Width2, object Tag )
+		public void AddOneLineEditBoxElement( string Name, string Value, string Caption, int Width, int MinWidth, object Tag )
 		{
 			PageElement e = AddEditBox(PageElementType.OneLineEditBox, Name, Value, Caption, false, Tag);
 			e.Width = Width;
-			e.MinWidth = Width2;
+			e.MinWidth = MinWidth;
 		}
 
 		public void AddMultiLineEditBoxElement( string Name, string Value, string Caption, int Width, int Height, object Tag )
@@ -555,12 +555,12 @@ namespace RenriLix
 				SetElementFocus(mElements.IndexOf(e), true);
 		}
 
-		public void SetElementFocus( int Index, bool Flag )
+		public void SetElementFocus( int Index, bool ScrollIntoView )
 		{
 			if (Index < 0 || Index >= mElements.Count || mElements[Index].Control == null)
 				return;
 			Control c = mElements[Index].Control;
-			if (Flag)
+			if (ScrollIntoView)
 				ScrollControlIntoView(c);
 			c.Focus();
 		}
