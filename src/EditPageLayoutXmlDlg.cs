@@ -129,9 +129,9 @@ namespace RenriLix
                 
                 return RenriLix.Data.Page.GetXmlLayout(Database, LayoutCtr.Text);
             }
-            catch (Exception gen)
+            catch (Exception ex)
             {
-                MessageBox.Show(gen.Message, "The XML has an error");
+                MessageBox.Show(ex.Message, "The XML has an error");
                 return null;
               
             }
@@ -144,9 +144,9 @@ namespace RenriLix
                 RenriLix.Data.Page.TestXmlLayout(Database, LayoutCtr.Text);
                 return true;
             }
-            catch (Exception gen)
+            catch (Exception ex)
             {
-                MessageBox.Show(gen.Message, "The XML has an error");
+                MessageBox.Show(ex.Message, "The XML has an error");
                 return false;
 
             }
