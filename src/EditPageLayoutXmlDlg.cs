@@ -84,8 +84,8 @@ namespace RenriLix
             // control a negative height.
             if (Width > 0 && Height > 0)
             {
-                int InputPanelHeight = Height;
-                int InputPanelWidth = Width;
+                int AvailableHeight = Height;
+                int AvailableWidth = Width;
 
                
                 if (inputPanel.Enabled)
@@ -93,17 +93,17 @@ namespace RenriLix
                     // VisibleDesktop is the screen area the soft input panel leaves uncovered.
                     // Fitting to it keeps the editor's bottom lines above the panel.
                     Rectangle r = inputPanel.VisibleDesktop;
-                    InputPanelHeight = r.Height;
-                    InputPanelWidth = inputPanel.VisibleDesktop.Width;
+                    AvailableHeight = r.Height;
+                    AvailableWidth = inputPanel.VisibleDesktop.Width;
                 }
 
 
-                tabControl1.Width = InputPanelWidth;
+                tabControl1.Width = AvailableWidth;
 
                 
                 // Subtracts Top so the bottom edge meets the visible area. For example, a visible
                 // height of 188 with Top 0 gives a height of 188.
-                tabControl1.Height = InputPanelHeight - tabControl1.Top;
+                tabControl1.Height = AvailableHeight - tabControl1.Top;
             }
         }
         private void inputPanel1_EnabledChanged(object sender, System.EventArgs e)
