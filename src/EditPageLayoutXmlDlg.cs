@@ -112,7 +112,7 @@ namespace RenriLix
             DoSizing();
         }
 
-        private void EditOneTemplateDlg_Resize(object sender, System.EventArgs e)
+        private void EditPageLayoutXmlDlg_Resize(object sender, System.EventArgs e)
         {
             
             DoSizing();
@@ -734,7 +734,7 @@ namespace RenriLix
             this.KeyPreview = true;
             this.Menu = this.mainMenu1;
             this.Name = "EditPageLayoutXmlDlg";
-            this.Resize += new System.EventHandler(this.EditOneTemplateDlg_Resize);
+            this.Resize += new System.EventHandler(this.EditPageLayoutXmlDlg_Resize);
             this.Closing += new System.ComponentModel.CancelEventHandler(this.EditPageLayoutXmlDlg_FormClosing);
             this.Load += new System.EventHandler(this.EditPageLayoutXmlDlg_Load);
             this.tabControl1.ResumeLayout(false);
