@@ -231,8 +231,8 @@ namespace RenriLix
             {
 
                 //It may be a folder...
-                string[] cnames = System.IO.Directory.GetFiles(TemplatesLocation);
-                foreach (string s in cnames)
+                string[] fileNames = System.IO.Directory.GetFiles(TemplatesLocation);
+                foreach (string s in fileNames)
                 {
                     try
                     {
@@ -317,14 +317,14 @@ namespace RenriLix
 
         public RenriLix.Data.Template[] GetSelectedTemplates()
         {
-            System.Collections.Generic.List<RenriLix.Data.Template> lret =
+            System.Collections.Generic.List<RenriLix.Data.Template> selected =
                 new System.Collections.Generic.List<RenriLix.Data.Template>();
 
             foreach (TreeNode n in TemplatesCtr.Nodes)
             {
-                GetSelectedTemplatesInNode(n, lret);
+                GetSelectedTemplatesInNode(n, selected);
             }
-            return lret.ToArray();
+            return selected.ToArray();
         }
 
 		/// <summary>
