@@ -164,8 +164,7 @@ namespace RenriLix
 			{
 				foreach (RenriLix.Data.Template child in t.DependentTemplates)
 				{
-					bool recursiveret = AddNode(n, child, HideExisting);
-					if (recursiveret)
+					if (AddNode(n, child, HideExisting))
 					{
 						HasAddingChildren = true;
 					}
@@ -202,9 +201,7 @@ namespace RenriLix
 
 		public void Init(RenriLix.Data.PageDatabase Database, bool HideExisting)
 		{
-			RenriLix.Data.Template[] templates = Database.Workspace.GetOnDiskTemplates();
-
-            Init(Database, templates, HideExisting);
+			Init(Database, Database.Workspace.GetOnDiskTemplates(), HideExisting);
 		}
 
         /// <summary>
@@ -305,8 +302,7 @@ namespace RenriLix
         {
             if (n.Tag != null && n.Checked)
             {
-                RenriLix.Data.Template t = n.Tag as RenriLix.Data.Template;
-                Selected.Add(t);
+                Selected.Add(n.Tag as RenriLix.Data.Template);
             }
 
             foreach (TreeNode child in n.Nodes)
@@ -435,8 +431,6 @@ namespace RenriLix
 		{
 			if (mDoEvents)
 			{
-				RenriLix.Data.Template t = e.Node.Tag as RenriLix.Data.Template;
-
 				if (e.Node.Checked)
 				{
 					SetTreeChecked(e.Node, e.Node.Checked);
