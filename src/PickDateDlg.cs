@@ -92,51 +92,51 @@ namespace RenriLix
 
 		private void QuickDateLink_Clicked(object sender, EventArgs e)
 		{
-			LinkLabel PrcLink = sender as LinkLabel;
+			LinkLabel ClickedLink = sender as LinkLabel;
 
 			int NewDay = 0;
-			int NumberOfWeek = 0;
+			int DaysSinceMonday = 0;
 
-			// NumberOfWeek is the number of days since Monday: Monday is 0 and Sunday is 6.
+			// DaysSinceMonday is the number of days since Monday: Monday is 0 and Sunday is 6.
 			switch (DateTime.Now.DayOfWeek)
 			{
 				case DayOfWeek.Monday:
-					NumberOfWeek = 0;
+					DaysSinceMonday = 0;
 					break;
 				case DayOfWeek.Tuesday:
-					NumberOfWeek = 1;
+					DaysSinceMonday = 1;
 					break;
 				case DayOfWeek.Wednesday:
-					NumberOfWeek = 2;
+					DaysSinceMonday = 2;
 					break;
 				case DayOfWeek.Thursday:
-					NumberOfWeek = 3;
+					DaysSinceMonday = 3;
 					break;
 				case DayOfWeek.Friday:
-					NumberOfWeek = 4;
+					DaysSinceMonday = 4;
 					break;
 				case DayOfWeek.Saturday:
-					NumberOfWeek = 5;
+					DaysSinceMonday = 5;
 					break;
 				case DayOfWeek.Sunday:
-					NumberOfWeek = 6;
+					DaysSinceMonday = 6;
 					break;
 			}
 
 			//Calculate the date of Monday this week
-			DateTime Monday = DateTime.Now.AddDays(NumberOfWeek * -1).Date.AddHours(2);
+			DateTime Monday = DateTime.Now.AddDays(DaysSinceMonday * -1).Date.AddHours(2);
 			string DayNameToCalculateOff;
 
 			// A "Next " prefix moves the base one week on and strips those 5 characters to leave
 			// the day name.
-			if (PrcLink.Text.StartsWith("Next "))
+			if (ClickedLink.Text.StartsWith("Next "))
 			{
 				Monday = Monday.AddDays(7);
-				DayNameToCalculateOff = PrcLink.Text.Substring(5); //Remove next from the day name
+				DayNameToCalculateOff = ClickedLink.Text.Substring(5); //Remove next from the day name
 			}
 			else
 			{
-				DayNameToCalculateOff = PrcLink.Text;
+				DayNameToCalculateOff = ClickedLink.Text;
 			}
 
 			// NewDay is an offset from Monday, so it can fall outside 0..6. On a Monday, Yesterday
@@ -145,13 +145,13 @@ namespace RenriLix
 			switch (DayNameToCalculateOff)
 			{
 				case "Today":
-					NewDay = NumberOfWeek;
+					NewDay = DaysSinceMonday;
 					break;
 				case "Tomorrow":
-					NewDay = NumberOfWeek + 1;
+					NewDay = DaysSinceMonday + 1;
 					break;
 				case "Yesterday":
-					NewDay = NumberOfWeek - 1;
+					NewDay = DaysSinceMonday - 1;
 					break;
 				case "Monday":
 					NewDay = 0;
