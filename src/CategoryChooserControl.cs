@@ -207,10 +207,10 @@ namespace RenriLix
         private void Init()
         {
             this.Show();
-            System.Drawing.Rectangle ClientSize = this.ClientRectangle;
-            if (AddBt.Right > ClientSize.Right)
+            System.Drawing.Rectangle ClientRect = this.ClientRectangle;
+            if (AddBt.Right > ClientRect.Right)
             {
-                this.AddBt.Left = ClientSize.Right - this.AddBt.Width - 5;
+                this.AddBt.Left = ClientRect.Right - this.AddBt.Width - 5;
                 this.DeleteBt.Left = this.AddBt.Left;
                 this.CategoryViewCtr.Width = this.AddBt.Left - 5 - this.CategoryViewCtr.Left;
                 this.NameCtr.Width = CategoryViewCtr.Width;
