@@ -31,9 +31,8 @@ namespace RenriLix
 			//
 			InitializeComponent();
 
-            System.Drawing.Rectangle r = Screen.PrimaryScreen.Bounds;
             // Switches to 32x32 icons when either screen dimension exceeds 500 pixels.
-            if (r.Width > 500 || Screen.PrimaryScreen.Bounds.Height > 500)
+            if (Screen.PrimaryScreen.Bounds.Width > 500 || Screen.PrimaryScreen.Bounds.Height > 500)
             {
                 imageList1.ImageSize = new Size(32, 32);
             }
