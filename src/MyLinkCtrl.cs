@@ -30,10 +30,9 @@ namespace RenriLix
 
 		public MyLinkCtrl()
 		{
-			//0x0100 is WM_KEYDOWN
 			WndProcHooker.HookWndProc(this, 
 				new WndProcHooker.WndProcCallback(WM_KeyDown_Handler),
-				0x0100u);
+				WinMsgs.WM_KEYDOWN);
 		}
 
 
@@ -52,32 +51,32 @@ namespace RenriLix
 					case 0x24:	
 						break;
 
-					case 0x25:
+					case VirtualKeys.VK_LEFT:
 						d(Keys.Left, mShift, ref handled);
 						break;
 
-					case 0x27:
+					case VirtualKeys.VK_RIGHT:
 						d(Keys.Right, mShift, ref handled);
 						break;
 
-					case 0x26:
+					case VirtualKeys.VK_UP:
 						d(Keys.Up, mShift, ref handled);
 						break;
 
-					case 0x28:
+					case VirtualKeys.VK_DOWN:
 						d(Keys.Down, mShift, ref handled);
 						break;
 
-					case 0x09:
+					case VirtualKeys.VK_TAB:
 						d(Keys.Tab, mShift, ref handled);
 						break;
 
 						//https://msdn.microsoft.com/en-us/library/windows/desktop/dd375731(v=vs.85).aspx
-					case 0x21:
+					case VirtualKeys.VK_PRIOR:
 						d(Keys.PageUp, mShift, ref handled);
 						break;
 
-					case 0x22:
+					case VirtualKeys.VK_NEXT:
 						d(Keys.PageDown, mShift, ref handled);
 						break;
 				}
