@@ -10,7 +10,7 @@ namespace RenriLix
 	public class MyLinkCtrl : LinkLabel
 	{
 		public delegate void MyKeydownDelegate(Keys Key, bool Shift, ref bool Handled);
-		private MyKeydownDelegate d;
+		private MyKeydownDelegate mMyKeyDown;
 
 		public event MyKeydownDelegate MyKeyDown
 		{
@@ -19,12 +19,12 @@ namespace RenriLix
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 			add
 			{
-				d += value;
+				mMyKeyDown += value;
 			}
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 			remove
 			{
-				d -= value;
+				mMyKeyDown -= value;
 			}
 		}
 
@@ -42,7 +42,7 @@ namespace RenriLix
 			ref bool handled)
 		{
 			// With no listeners, handled keeps the value passed in.
-			if (d != null)
+			if (mMyKeyDown != null)
 			{
 				switch (wParam)
 				{						
@@ -52,32 +52,32 @@ namespace RenriLix
 						break;
 
 					case VirtualKeys.VK_LEFT:
-						d(Keys.Left, mShift, ref handled);
+						mMyKeyDown(Keys.Left, mShift, ref handled);
 						break;
 
 					case VirtualKeys.VK_RIGHT:
-						d(Keys.Right, mShift, ref handled);
+						mMyKeyDown(Keys.Right, mShift, ref handled);
 						break;
 
 					case VirtualKeys.VK_UP:
-						d(Keys.Up, mShift, ref handled);
+						mMyKeyDown(Keys.Up, mShift, ref handled);
 						break;
 
 					case VirtualKeys.VK_DOWN:
-						d(Keys.Down, mShift, ref handled);
+						mMyKeyDown(Keys.Down, mShift, ref handled);
 						break;
 
 					case VirtualKeys.VK_TAB:
-						d(Keys.Tab, mShift, ref handled);
+						mMyKeyDown(Keys.Tab, mShift, ref handled);
 						break;
 
 						//https://msdn.microsoft.com/en-us/library/windows/desktop/dd375731(v=vs.85).aspx
 					case VirtualKeys.VK_PRIOR:
-						d(Keys.PageUp, mShift, ref handled);
+						mMyKeyDown(Keys.PageUp, mShift, ref handled);
 						break;
 
 					case VirtualKeys.VK_NEXT:
-						d(Keys.PageDown, mShift, ref handled);
+						mMyKeyDown(Keys.PageDown, mShift, ref handled);
 						break;
 				}
 			}
