@@ -183,8 +183,7 @@ namespace RenriLix
         if (inputPanel.Enabled)
         {
           // it should always do this sizing, so that the enable arrow remains visible when needed
-          Rectangle R = inputPanel.VisibleDesktop;
-          availableHeight = R.Height;
+          availableHeight = inputPanel.VisibleDesktop.Height;
           availableWidth = inputPanel.VisibleDesktop.Width;
         }
         dataViewerControl1.Top = 0;

@@ -46,9 +46,8 @@ namespace RenriLix
 
 				if (this.inputPanel1.Enabled)
 				{
-					Rectangle r = inputPanel1.VisibleDesktop;
-					TxtHeight = r.Height;
-					TxtWidth = (int)(inputPanel1.VisibleDesktop.Width);
+					TxtHeight = inputPanel1.VisibleDesktop.Height;
+					TxtWidth = inputPanel1.VisibleDesktop.Width;
 				}
 
 				this.ListContentsCtr.Height = TxtHeight - this.ListContentsCtr.Top; 
