@@ -146,8 +146,7 @@ namespace RenriLix
             // Centres the logo horizontally. At the designer size this is (240 - 212) / 2 = 14,
             // the designer position; it is recomputed on load so that it follows the actual client
             // width.
-            int left = (ClientSize.Width - LogoCtr.Width) / 2;
-            LogoCtr.Left = left;
+            LogoCtr.Left = (ClientSize.Width - LogoCtr.Width) / 2;
         }
 
         private void AboutBox_Closing(object sender, System.ComponentModel.CancelEventArgs e)

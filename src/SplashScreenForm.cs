@@ -132,11 +132,9 @@ namespace RenriLix
         private void SplashScreenForm_Resize(object sender, EventArgs e)
         {
             // first the image
-            int Left;
             var Width = ClientSize.Width;
             var Height = ClientSize.Height;
-            Left = (Width - BadgerCtr.Width) / 2;
-            BadgerCtr.Left = Left;
+            BadgerCtr.Left = (Width - BadgerCtr.Width) / 2;
 
             // also move the text
             int LabelHeight = (Height - WordLabel1.Top) / 3;
