@@ -132,12 +132,12 @@ namespace RenriLix
         private void SplashScreenForm_Resize(object sender, EventArgs e)
         {
             // first the image
-            var Width = ClientSize.Width;
-            var Height = ClientSize.Height;
-            BadgerCtr.Left = (Width - BadgerCtr.Width) / 2;
+            var ClientWidth = ClientSize.Width;
+            var ClientHeight = ClientSize.Height;
+            BadgerCtr.Left = (ClientWidth - BadgerCtr.Width) / 2;
 
             // also move the text
-            int LabelHeight = (Height - WordLabel1.Top) / 3;
+            int LabelHeight = (ClientHeight - WordLabel1.Top) / 3;
             var LabelWidth = ClientSize.Width - DefLabel1.Left;
             DefLabel1.Height = LabelHeight;
             DefLabel2.Height = LabelHeight;
