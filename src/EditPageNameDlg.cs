@@ -108,7 +108,7 @@ namespace RenriLix
             this.MinimizeBox = false;
             this.Name = "EditPageNameDlg";
             this.Text = "Edit Page Type Name";
-            this.Load += new System.EventHandler(this.EditTemplateNameDlg_Load);
+            this.Load += new System.EventHandler(this.EditPageNameDlg_Load);
             this.ResumeLayout(false);
 
 		}
@@ -148,7 +148,7 @@ namespace RenriLix
 			Close();
 		}
 
-		private void EditTemplateNameDlg_Load( object sender, System.EventArgs e )
+		private void EditPageNameDlg_Load( object sender, System.EventArgs e )
 		{
 			NameCtr.Text = ThePage.Name;
 		}
