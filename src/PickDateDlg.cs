@@ -12,7 +12,7 @@ namespace RenriLix
 		System.ComponentModel.IContainer components;
 		private DateTimePicker DatePickerCtr;
 		private LinkLabel YesterdayOnlyLink;
-		private LinkLabel MondayLink;
+		private LinkLabel TodayLink;
 		private LinkLabel TomorrowOnlyLink;
 		private Panel DatePanel;
 		private Label label1;
@@ -263,7 +263,7 @@ namespace RenriLix
 		{
             this.DatePickerCtr = new System.Windows.Forms.DateTimePicker();
             this.YesterdayOnlyLink = new System.Windows.Forms.LinkLabel();
-            this.MondayLink = new System.Windows.Forms.LinkLabel();
+            this.TodayLink = new System.Windows.Forms.LinkLabel();
             this.TomorrowOnlyLink = new System.Windows.Forms.LinkLabel();
             this.DatePanel = new System.Windows.Forms.Panel();
             this.label1 = new System.Windows.Forms.Label();
@@ -295,14 +295,14 @@ namespace RenriLix
             this.YesterdayOnlyLink.Text = "Yesterday";
             this.YesterdayOnlyLink.Click += new System.EventHandler(this.QuickDateLink_Clicked);
             // 
-            // MondayLink
+            // TodayLink
             // 
-            this.MondayLink.Location = new System.Drawing.Point(12, 75);
-            this.MondayLink.Name = "MondayLink";
-            this.MondayLink.Size = new System.Drawing.Size(58, 17);
-            this.MondayLink.TabIndex = 2;
-            this.MondayLink.Text = "Today";
-            this.MondayLink.Click += new System.EventHandler(this.QuickDateLink_Clicked);
+            this.TodayLink.Location = new System.Drawing.Point(12, 75);
+            this.TodayLink.Name = "TodayLink";
+            this.TodayLink.Size = new System.Drawing.Size(58, 17);
+            this.TodayLink.TabIndex = 2;
+            this.TodayLink.Text = "Today";
+            this.TodayLink.Click += new System.EventHandler(this.QuickDateLink_Clicked);
             // 
             // TomorrowOnlyLink
             // 
@@ -319,7 +319,7 @@ namespace RenriLix
             this.DatePanel.Controls.Add(this.label1);
             this.DatePanel.Controls.Add(this.YesterdayOnlyLink);
             this.DatePanel.Controls.Add(this.TomorrowOnlyLink);
-            this.DatePanel.Controls.Add(this.MondayLink);
+            this.DatePanel.Controls.Add(this.TodayLink);
             this.DatePanel.Location = new System.Drawing.Point(0, 1);
             this.DatePanel.Name = "DatePanel";
             this.DatePanel.Size = new System.Drawing.Size(240, 127);
