@@ -233,7 +233,7 @@ namespace RenriLix
 
                     case Data.PageFieldAction.SearchFieldOptionsMenu:
                         // Text and choice fields get the text options menu. Dates and times share
-                        // the second menu with true, and numbers use it with false. Any other type
+                        // the compare menu with true, and numbers use it with false. Any other type
                         // shows no menu.
                         switch(Element.GetAttribute("Type").ToLower())
                         {
@@ -247,11 +247,11 @@ namespace RenriLix
                             case "editdate":
                             case "edittime":
                             case "editdatetime":
-                                this.ShowSearchOptionsMenu2(PageElementId, Element, true);
+                                this.ShowCompareSearchOptionsMenu(PageElementId, Element, true);
                                 break;
 
                             case "editnumber":
-                                this.ShowSearchOptionsMenu2(PageElementId, Element, false);
+                                this.ShowCompareSearchOptionsMenu(PageElementId, Element, false);
                                 break;
                         }
                         break;

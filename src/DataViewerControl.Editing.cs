@@ -18,7 +18,7 @@ namespace RenriLix
 		bool mAllowPageEditing = true;
 		Dictionary<MenuItem, Page> mTargetMenuTags = new Dictionary<MenuItem, Page>();
 		Dictionary<MenuItem, Category> mCategoryMenuTags = new Dictionary<MenuItem, Category>();
-		int CONTROL_WIDTH, MULTILINE_EDIT_HEIGHT, MULTILINE_EDIT_HEIGHT2;
+		int CONTROL_WIDTH, MULTILINE_EDIT_HEIGHT, MULTILINE_EDIT_HEIGHT_BIG;
 
 		public DataViewerControl()
 		{
@@ -46,7 +46,7 @@ namespace RenriLix
 				EDIT_TEXT_MULTILINE_CONTROL_WIDTH = CONTROL_WIDTH;
 				int LineHeight = (int)Math.Ceiling(TextFont.GetHeight(G));
 				MULTILINE_EDIT_HEIGHT = LineHeight * 4 + Margin / 2;
-				MULTILINE_EDIT_HEIGHT2 = LineHeight * 10 + Margin / 2;
+				MULTILINE_EDIT_HEIGHT_BIG = LineHeight * 10 + Margin / 2;
 			}
 		}
 

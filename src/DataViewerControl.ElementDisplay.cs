@@ -1240,7 +1240,7 @@ namespace RenriLix
                 case PageElementType.EditTextLinesBig:
                     Display.AddMultiLineEditBoxElement(Key,
                         fieldValue, opt_Caption,
-                        EDIT_TEXT_MULTILINE_CONTROL_WIDTH, MULTILINE_EDIT_HEIGHT2, Tag);
+                        EDIT_TEXT_MULTILINE_CONTROL_WIDTH, MULTILINE_EDIT_HEIGHT_BIG, Tag);
                     if (!editable)
                         Display.SetPageElementReadOnly(Key, true);
                     break;

@@ -423,7 +423,7 @@ namespace RenriLix
 			this.DoesNotEqualThisExactTextMenu = new System.Windows.Forms.MenuItem();
 			this.BeginsWithThisTextMenu = new System.Windows.Forms.MenuItem();
 			this.EndsWithThisTextMenu = new System.Windows.Forms.MenuItem();
-			this.SearchFieldMenu2 = new System.Windows.Forms.ContextMenu();
+			this.CompareSearchFieldMenu = new System.Windows.Forms.ContextMenu();
 			this.GreaterThanMenu = new System.Windows.Forms.MenuItem();
 			this.GreaterThanOrEqualMenu = new System.Windows.Forms.MenuItem();
 			this.EqualToMenu = new System.Windows.Forms.MenuItem();
@@ -564,18 +564,18 @@ namespace RenriLix
 			this.EndsWithThisTextMenu.Text = "Ends With This Text";
 			this.EndsWithThisTextMenu.Click += new System.EventHandler(this.EndsWithThisTextMenu_Click);
 			// 
-			// SearchFieldMenu2
+			// CompareSearchFieldMenu
 			// 
-			this.SearchFieldMenu2.MenuItems.Add(this.GreaterThanMenu);
-			this.SearchFieldMenu2.MenuItems.Add(this.GreaterThanOrEqualMenu);
-			this.SearchFieldMenu2.MenuItems.Add(this.EqualToMenu);
-			this.SearchFieldMenu2.MenuItems.Add(this.NotEqualToMenu);
-			this.SearchFieldMenu2.MenuItems.Add(this.LessThanMenu);
-			this.SearchFieldMenu2.MenuItems.Add(this.LessThanOrEqualMenu);
-			this.SearchFieldMenu2.MenuItems.Add(this.ContainsValueMenu);
-			this.SearchFieldMenu2.MenuItems.Add(this.DateSearchForStuffDividerMenu);
-			this.SearchFieldMenu2.MenuItems.Add(this.SearchForTodayMenu);
-			this.SearchFieldMenu2.MenuItems.Add(this.SearchForNowMenu);
+			this.CompareSearchFieldMenu.MenuItems.Add(this.GreaterThanMenu);
+			this.CompareSearchFieldMenu.MenuItems.Add(this.GreaterThanOrEqualMenu);
+			this.CompareSearchFieldMenu.MenuItems.Add(this.EqualToMenu);
+			this.CompareSearchFieldMenu.MenuItems.Add(this.NotEqualToMenu);
+			this.CompareSearchFieldMenu.MenuItems.Add(this.LessThanMenu);
+			this.CompareSearchFieldMenu.MenuItems.Add(this.LessThanOrEqualMenu);
+			this.CompareSearchFieldMenu.MenuItems.Add(this.ContainsValueMenu);
+			this.CompareSearchFieldMenu.MenuItems.Add(this.DateSearchForStuffDividerMenu);
+			this.CompareSearchFieldMenu.MenuItems.Add(this.SearchForTodayMenu);
+			this.CompareSearchFieldMenu.MenuItems.Add(this.SearchForNowMenu);
 			// 
 			// GreaterThanMenu
 			// 

@@ -775,7 +775,7 @@ namespace RenriLix
       SearchFieldMenu.Show(parent_control, new Point(0, parent_control.Height));
     }
     //************************************ 2008 Oct 16 
-    private void ShowSearchOptionsMenu2(string PageElementId, XmlElement XmlElement, bool IncludeDateExtras)
+    private void ShowCompareSearchOptionsMenu(string PageElementId, XmlElement XmlElement, bool IncludeDateExtras)
     {
       Control parent_control = Display.GetPageElement(PageElementId + SEARCH_TEXTFIELDBROWSETYPE).Control;
 
@@ -788,20 +788,20 @@ namespace RenriLix
 
       // The date items are removed first and then re-added only when wanted. This way they never
       // appear when date extras are off, and they always sit at the end of the menu.
-      SearchFieldMenu2.MenuItems.Remove(DateSearchForStuffDividerMenu);
-      SearchFieldMenu2.MenuItems.Remove(SearchForTodayMenu);
-      SearchFieldMenu2.MenuItems.Remove(SearchForNowMenu);
+      CompareSearchFieldMenu.MenuItems.Remove(DateSearchForStuffDividerMenu);
+      CompareSearchFieldMenu.MenuItems.Remove(SearchForTodayMenu);
+      CompareSearchFieldMenu.MenuItems.Remove(SearchForNowMenu);
 
       if (IncludeDateExtras)
       {
-        SearchFieldMenu2.MenuItems.Add(DateSearchForStuffDividerMenu);
-        SearchFieldMenu2.MenuItems.Add(SearchForTodayMenu);
-        SearchFieldMenu2.MenuItems.Add(SearchForNowMenu);
+        CompareSearchFieldMenu.MenuItems.Add(DateSearchForStuffDividerMenu);
+        CompareSearchFieldMenu.MenuItems.Add(SearchForTodayMenu);
+        CompareSearchFieldMenu.MenuItems.Add(SearchForNowMenu);
       }
 
       if (current_value == "")
       {
-        foreach (MenuItem m in SearchFieldMenu2.MenuItems)
+        foreach (MenuItem m in CompareSearchFieldMenu.MenuItems)
         {
           m.Checked = false;
           m.Enabled = false;
@@ -815,7 +815,7 @@ namespace RenriLix
 			}
       else
       {
-        foreach (MenuItem m in SearchFieldMenu2.MenuItems)
+        foreach (MenuItem m in CompareSearchFieldMenu.MenuItems)
         {
           m.Checked = false;
           m.Enabled = true;
@@ -852,7 +852,7 @@ namespace RenriLix
 
       mTargetElement = PageElementId;
 
-			SearchFieldMenu2.Show(parent_control, new Point(0, parent_control.Height));
+			CompareSearchFieldMenu.Show(parent_control, new Point(0, parent_control.Height));
     }
     //************************************ 2008 Sep 24 
     private void ShowBinaryMenu(string PageElementId)

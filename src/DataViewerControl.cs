@@ -99,7 +99,7 @@ namespace RenriLix
         private System.Windows.Forms.MenuItem EqualsThisExactTextMenu;
         private System.Windows.Forms.MenuItem BeginsWithThisTextMenu;
         private System.Windows.Forms.MenuItem EndsWithThisTextMenu;
-        private System.Windows.Forms.ContextMenu SearchFieldMenu2;
+        private System.Windows.Forms.ContextMenu CompareSearchFieldMenu;
         private System.Windows.Forms.MenuItem GreaterThanMenu;
         private System.Windows.Forms.MenuItem GreaterThanOrEqualMenu;
         private System.Windows.Forms.MenuItem EqualToMenu;
