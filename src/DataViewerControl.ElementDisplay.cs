@@ -25,7 +25,7 @@ namespace RenriLix
         void AddNode(Page ActivePage, XmlElement Element, List<string> ActiveViews)
         {
             // All locals are declared up front, and several (fieldValue, opt_Caption, child,
-            // source1, elemName, choices) are reused by different cases. Each case must assign
+            // valueElement, elemName, choices) are reused by different cases. Each case must assign
             // them before reading. An earlier branch can leave values behind, as the LinkPage
             // preset in fieldValue shows.
             PageElementType ElementType;
@@ -82,8 +82,8 @@ namespace RenriLix
             Category[] cats;
             int catI;
             Category cat;
-            XmlElement source1;
-            DisplayElementTagInfo Tag2;
+            XmlElement valueElement;
+            DisplayElementTagInfo valueTag;
 
             PageSearch.OneSearchDescriptor[] fieldSearches;
             XmlElement restr;
@@ -795,18 +795,18 @@ namespace RenriLix
                         {
                             cat = cats[catI];
                             elemName = Key + "_" + catI.ToString();
-                            source1 = GetSearchOptionValueSubElement(Element, cat.Name);
-                            if (source1 != null)
+                            valueElement = GetSearchOptionValueSubElement(Element, cat.Name);
+                            if (valueElement != null)
                             {
-                                source1.SetAttribute("Type", "Category");
-                                Tag2 = new DisplayElementTagInfo(Tag);
-                                Tag2.XmlElement = source1;
+                                valueElement.SetAttribute("Type", "Category");
+                                valueTag = new DisplayElementTagInfo(Tag);
+                                valueTag.XmlElement = valueElement;
                                 if (lastCategoriesSearch != null && lastCategoriesSearch.CategoryCriteria != null
                                     && lastCategoriesSearch.CategoryCriteria.Contains(cat.Name.ToLower()))
                                     fieldValue = bool.TrueString;
                                 else
                                     fieldValue = bool.FalseString;
-                                Display.AddCheckBoxElement(elemName, cat.Name, fieldValue, Tag2);
+                                Display.AddCheckBoxElement(elemName, cat.Name, fieldValue, valueTag);
                                 Display.AddTextElement(" ");
                             }
                         }
@@ -869,16 +869,16 @@ namespace RenriLix
                                 }
                             }
 
-                            source1 = GetSearchOptionValueSubElement(Element, ctrlName);
-                            if (source1 != null)
+                            valueElement = GetSearchOptionValueSubElement(Element, ctrlName);
+                            if (valueElement != null)
                             {
-                                Tag2 = new DisplayElementTagInfo(Tag);
-                                Tag2.XmlElement = source1;
+                                valueTag = new DisplayElementTagInfo(Tag);
+                                valueTag.XmlElement = valueElement;
 
                                 elemType = (PageElementType)Enum.Parse(typeof(PageElementType),
                                     elayout.Name, true);
-                                source1.SetAttribute("Type", elemType.ToString());
-                                opt_Caption = source1.GetAttribute("Caption");
+                                valueElement.SetAttribute("Type", elemType.ToString());
+                                opt_Caption = valueElement.GetAttribute("Caption");
 
                                 switch (elemType)
                                 {
@@ -926,11 +926,11 @@ namespace RenriLix
                                             opt_Caption = @"> " + ctrlName + " is";
 
                                         Display.AddLinkElement(elemName + SEARCH_TEXTFIELDBROWSETYPE,
-                                            opt_Caption, false, Tag2);
+                                            opt_Caption, false, valueTag);
 
                                         Display.AddComboBoxElement(elemName, true,
                                             choices.ToArray(),
-                                            fieldValue, null, 0, Tag2);
+                                            fieldValue, null, 0, valueTag);
                                         Display.AddBreakElement();
                                         continue;
                                     case PageElementType.EditCheck:
@@ -945,11 +945,11 @@ namespace RenriLix
 
                                         if (opt_Caption == "")
                                             opt_Caption = @"> " + ctrlName + " is";
-                                        Display.AddTextElement(opt_Caption, Tag2, false);
+                                        Display.AddTextElement(opt_Caption, valueTag, false);
 
                                         Display.AddComboBoxElement(elemName, false,
                                             new string[] { "", SEARCHOPTIONS_FIELDCHECK_CHECKED, SEARCHOPTIONS_FIELDCHECK_UNCHECKED },
-                                            fieldValue, null, 0, Tag2);
+                                            fieldValue, null, 0, valueTag);
                                         Display.AddBreakElement();
                                         continue;
                                     case PageElementType.EditDate:
@@ -959,9 +959,9 @@ namespace RenriLix
                                         if (opt_Caption == "")
                                             opt_Caption = @"> " + ctrlName;
                                         Display.AddLinkElement(elemName + SEARCH_TEXTFIELDBROWSETYPE,
-                                            opt_Caption, false, Tag2);
+                                            opt_Caption, false, valueTag);
                                         Display.AddOneLineEditBoxElement(elemName,
-                                            fieldValue, null, CONTROL_WIDTH / 2, 0, Tag2);
+                                            fieldValue, null, CONTROL_WIDTH / 2, 0, valueTag);
                                         Display.AddBreakElement();
                                         continue;
                                     case PageElementType.EditText:
@@ -971,9 +971,9 @@ namespace RenriLix
                                         if (opt_Caption == "")
                                             opt_Caption = @"> " + ctrlName;
                                         Display.AddLinkElement(elemName + SEARCH_TEXTFIELDBROWSETYPE,
-                                            opt_Caption, false, Tag2);
+                                            opt_Caption, false, valueTag);
                                         Display.AddOneLineEditBoxElement(elemName,
-                                            fieldValue, null, CONTROL_WIDTH / 2, 0, Tag2);
+                                            fieldValue, null, CONTROL_WIDTH / 2, 0, valueTag);
                                         Display.AddBreakElement();
                                         continue;
                                 }
@@ -983,8 +983,8 @@ namespace RenriLix
                     // The "Any Single Field" row uses the empty-string key in
                     // SpecificFieldCriteria and the control name Key + "Any". It appears only when
                     // the option element has a value sub-element for "".
-                    source1 = GetSearchOptionValueSubElement(Element, "");
-                    if (source1 != null)
+                    valueElement = GetSearchOptionValueSubElement(Element, "");
+                    if (valueElement != null)
                     {
                         elemName = Key + "Any";
                         fieldValue = "";
@@ -996,23 +996,23 @@ namespace RenriLix
                             }
                         }
 
-                        Tag2 = new DisplayElementTagInfo(Tag);
-                        Tag2.XmlElement = source1;
+                        valueTag = new DisplayElementTagInfo(Tag);
+                        valueTag.XmlElement = valueElement;
 
                         Display.AddBreakElement();
-                        opt_Caption = source1.GetAttribute("Caption");
+                        opt_Caption = valueElement.GetAttribute("Caption");
                         if (opt_Caption == "")
                             opt_Caption = @"> Any Single Field";
                         Display.AddLinkElement(elemName + SEARCH_TEXTFIELDBROWSETYPE,
-                            opt_Caption, false, Tag2);
+                            opt_Caption, false, valueTag);
                         Display.AddOneLineEditBoxElement(elemName,
-                            fieldValue, null, CONTROL_WIDTH / 2, 0, Tag2);
+                            fieldValue, null, CONTROL_WIDTH / 2, 0, valueTag);
                         Display.AddBreakElement();
 
                         // The Type attribute is written onto the layout sub-element itself, so it
                         // stays on the XML for later handling of that control. The same is done
                         // for category and per-field sub-elements.
-                        source1.SetAttribute("Type", "EditText");
+                        valueElement.SetAttribute("Type", "EditText");
                     }
                     break;
                 // The sort choice comes from the last descriptor that has OrderKeys, scanning
