@@ -64,20 +64,20 @@ namespace RenriLix
             XmlElement source;
             PageSearch.OneSearchDescriptor lastS;
             PageSearch.OneSearchDescriptor[] extraWordSearches;
-            XmlElement extraS;
+            XmlElement extraWordSearchElement;
             PageSearch.OneSearchDescriptor lastExtraWordSearch;
             StringBuilder sb;
             List<string> listOfNames;
             PageSearch.OneSearchDescriptor[] pageTypeSearches;
-            XmlElement pagetype;
+            XmlElement pageTypeSearchElement;
             PageSearch.OneSearchDescriptor lastPageTypeSearch;
             List<string> listPageTypeNames;
             PageSearch.OneSearchDescriptor[] oneCategorySearches;
-            XmlElement onecat;
+            XmlElement oneCategorySearchElement;
             PageSearch.OneSearchDescriptor lastOneCategorySearch;
             List<string> listCategoryNames;
             PageSearch.OneSearchDescriptor[] categoriesSearches;
-            XmlElement allcats;
+            XmlElement categoriesSearchElement;
 
             Category[] cats;
             int catI;
@@ -86,7 +86,7 @@ namespace RenriLix
             DisplayElementTagInfo valueTag;
 
             PageSearch.OneSearchDescriptor[] fieldSearches;
-            XmlElement restr;
+            XmlElement fieldSearchElement;
             Page searchType;
             string pgStr;
             PageSearch.OneSearchDescriptor s;
@@ -102,7 +102,7 @@ namespace RenriLix
             bool editList;
 
             PageSearch.OneSearchDescriptor[] orderSearches;
-            XmlElement sortChoose;
+            XmlElement orderSearchElement;
             bool[] orderKeys;
             int j;
 
@@ -642,11 +642,11 @@ namespace RenriLix
                     extraWordSearches = (PageSearch.OneSearchDescriptor[])GetExtraLoadValue("Search", Element.GetAttribute("SearchName"), null);
                     if (extraWordSearches == null)
                     {
-                        extraS = GetSearchElement(Element);
-                        if (extraS != null)
+                        extraWordSearchElement = GetSearchElement(Element);
+                        if (extraWordSearchElement != null)
                         {
                             PageSearch.ParseFilter(mDatabase, GetFieldFillableString(ActivePage,
-                                extraS.GetAttribute("Filter")), SetSource.None, ref extraWordSearches);
+                                extraWordSearchElement.GetAttribute("Filter")), SetSource.None, ref extraWordSearches);
                             SetExtraLoadValue("Search", Element.GetAttribute("SearchName"), extraWordSearches);
                         }
                     }
@@ -704,11 +704,11 @@ namespace RenriLix
                     pageTypeSearches = (PageSearch.OneSearchDescriptor[])GetExtraLoadValue("Search", Element.GetAttribute("SearchName"), null);
                     if (pageTypeSearches == null)
                     {
-                        pagetype = GetSearchElement(Element);
-                        if (pagetype != null)
+                        pageTypeSearchElement = GetSearchElement(Element);
+                        if (pageTypeSearchElement != null)
                         {
                             PageSearch.ParseFilter(mDatabase, GetFieldFillableString(ActivePage,
-                                pagetype.GetAttribute("Filter")), SetSource.None, ref pageTypeSearches);
+                                pageTypeSearchElement.GetAttribute("Filter")), SetSource.None, ref pageTypeSearches);
                             SetExtraLoadValue("Search", Element.GetAttribute("SearchName"), pageTypeSearches);
                         }
                     }
@@ -734,11 +734,11 @@ namespace RenriLix
                     oneCategorySearches = (PageSearch.OneSearchDescriptor[])GetExtraLoadValue("Search", Element.GetAttribute("SearchName"), null);
                     if (oneCategorySearches == null)
                     {
-                        onecat = GetSearchElement(Element);
-                        if (onecat != null)
+                        oneCategorySearchElement = GetSearchElement(Element);
+                        if (oneCategorySearchElement != null)
                         {
                             PageSearch.ParseFilter(mDatabase, GetFieldFillableString(ActivePage,
-                                onecat.GetAttribute("Filter")), SetSource.None, ref oneCategorySearches);
+                                oneCategorySearchElement.GetAttribute("Filter")), SetSource.None, ref oneCategorySearches);
                             SetExtraLoadValue("Search", Element.GetAttribute("SearchName"), oneCategorySearches);
                         }
                     }
@@ -768,11 +768,11 @@ namespace RenriLix
                     categoriesSearches = (PageSearch.OneSearchDescriptor[])GetExtraLoadValue("Search", Element.GetAttribute("SearchName"), null);
                     if (categoriesSearches == null)
                     {
-                        allcats = GetSearchElement(Element);
-                        if (allcats != null)
+                        categoriesSearchElement = GetSearchElement(Element);
+                        if (categoriesSearchElement != null)
                         {
                             PageSearch.ParseFilter(mDatabase, GetFieldFillableString(ActivePage,
-                                allcats.GetAttribute("Filter")), SetSource.None, ref categoriesSearches);
+                                categoriesSearchElement.GetAttribute("Filter")), SetSource.None, ref categoriesSearches);
                             SetExtraLoadValue("Search", Element.GetAttribute("SearchName"), categoriesSearches);
                         }
                     }
@@ -817,11 +817,11 @@ namespace RenriLix
                     fieldSearches = (PageSearch.OneSearchDescriptor[])GetExtraLoadValue("Search", Element.GetAttribute("SearchName"), null);
                     if (fieldSearches == null)
                     {
-                        restr = GetSearchElement(Element);
-                        if (restr != null)
+                        fieldSearchElement = GetSearchElement(Element);
+                        if (fieldSearchElement != null)
                         {
                             PageSearch.ParseFilter(mDatabase, GetFieldFillableString(ActivePage,
-                                restr.GetAttribute("Filter")), SetSource.None, ref fieldSearches);
+                                fieldSearchElement.GetAttribute("Filter")), SetSource.None, ref fieldSearches);
                             SetExtraLoadValue("Search", Element.GetAttribute("SearchName"), fieldSearches);
                         }
                     }
@@ -1025,11 +1025,11 @@ namespace RenriLix
                     orderSearches = (PageSearch.OneSearchDescriptor[])GetExtraLoadValue("Search", Element.GetAttribute("SearchName"), null);
                     if (orderSearches == null)
                     {
-                        sortChoose = GetSearchElement(Element);
-                        if (sortChoose != null)
+                        orderSearchElement = GetSearchElement(Element);
+                        if (orderSearchElement != null)
                         {
                             PageSearch.ParseFilter(mDatabase, GetFieldFillableString(ActivePage,
-                                sortChoose.GetAttribute("Filter")), SetSource.None, ref orderSearches);
+                                orderSearchElement.GetAttribute("Filter")), SetSource.None, ref orderSearches);
                             SetExtraLoadValue("Search", Element.GetAttribute("SearchName"), orderSearches);
                         }
                     }
