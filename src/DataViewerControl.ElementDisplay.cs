@@ -37,7 +37,7 @@ namespace RenriLix
 
             int ElementCount;
             bool editable;
-            bool hideValue;
+            bool valueDefaulted;
             PageFieldAction action;
             string opt_Caption;
             // Tag is filled before the IF checks. An element that is skipped returns before
@@ -138,7 +138,7 @@ namespace RenriLix
 
             // ************* Handle IF attributes
             editable = false;
-            hideValue = false;
+            valueDefaulted = false;
             action = PageFieldAction.None;
             opt_Caption = null;
 
@@ -314,7 +314,7 @@ namespace RenriLix
                         if (editable)
                             editable = Element.GetAttribute("ReadOnly").ToLower() != "true";
                         // A field that exists in the layout but not yet on the page shows
-                        // DefaultValue and sets hideValue. That makes the control be marked as
+                        // DefaultValue and sets valueDefaulted. That makes the control be marked as
                         // changed at the end. The same applies when there is no field and no
                         // special value.
                         if (fld.IsCreated)
@@ -324,13 +324,13 @@ namespace RenriLix
                         else
                         {
                             fieldValue = defValue;
-                            hideValue = true;
+                            valueDefaulted = true;
                         }
                     }
                     else if (string.IsNullOrEmpty(fieldValue))
                     {
                         fieldValue = defValue;
-                        hideValue = true;
+                        valueDefaulted = true;
                     }
                     break;
                 case PageElementType.ActionCheck:
@@ -1394,7 +1394,7 @@ namespace RenriLix
             // This runs after every case, so the default filled in for a missing field is flagged
             // as changed on the control named Key. Selected pages are highlighted only when the
             // element asks for ShowSelection="true".
-            if (hideValue)
+            if (valueDefaulted)
                 Display.MarkElementChanged(Key, true);
             if (ActivePage != null)
             {
